@@ -962,7 +962,7 @@ public class Board : MonoBehaviour
             }
 
             bool canDrop = destinationTile.CanDrop(dragSource);
-            m_DragDestinationFX.GetComponent<DragFX>().SetType(canDrop ? DragFXType.Valid : DragFXType.Wrong, destinationTile);
+            m_DragDestinationFX.GetComponent<DragFX>().SetType(canDrop ? DragFXType.LegalMove : DragFXType.IllegalMove, destinationTile);
         }
     }
     

@@ -34,7 +34,12 @@ public enum SkinColor
     ButtonContent,
     Button,
     EndGamePlayButton,
-    None
+    None,
+    HintHighlighted,
+    Green,
+    Default,
+    DragSourcePrimary,
+    DragSourceSecondary
 }
 public enum PuzzleDifficulty
 {

@@ -42,9 +42,9 @@ public class HintButton : BaseButton
 		PuzzleInfo puzzleInfo = GetPuzzleInfo();
 		if (puzzleInfo != null)
 		{
-			// Forced off unless the puzzle is in Hint mode and hints remain: with 3 tokens and 3
+			// Forced off unless the puzzle is in Manual mode and hints remain: with 3 tokens and 3
 			// used, it stays disabled.
-			if (puzzleInfo.HintMode != HintMode.Hint || GameInfo.Instance.GetActivatedHints() >= puzzleInfo.Tokens.Count)
+			if (puzzleInfo.HintMode != HintMode.Manual || GameInfo.Instance.GetActivatedHints() >= puzzleInfo.Tokens.Count)
 			{
 				interactable = false;
 			}

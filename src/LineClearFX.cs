@@ -33,8 +33,8 @@ public class LineClearFX : BaseFX
 			transform.eulerAngles = new Vector3(0, 0, 90);
 
 		// Set colors
-		if (runeType != RuneType.Empty)
-			RoundedRect.SetSkinColor((SkinColor)((int)SkinColor.PowerPrimary + ((int)runeType - 1)));
+		if (runeType != RuneType.None)
+			RoundedRect.SetSkinColor((SkinColor)((int)SkinColor.RuneColor1 + ((int)runeType - 1)));
 	}
 
 	/// <summary>

@@ -485,10 +485,10 @@ public class PuzzleManager
 
     private bool IsHintAvailableForMove(int numCorrectMoves)
     {
-        // OnRequest shows a hint only while fewer correct moves are made than the hints activated.
+        // Manual shows a hint only while fewer correct moves are made than the hints activated.
         return m_PuzzleInfo.HintMode == HintMode.Immediate || 
                (m_PuzzleInfo.HintMode == HintMode.Delayed && m_BoardReady && m_PuzzleTimer > DELAYED_HINT_SECONDS) ||
-               (m_PuzzleInfo.HintMode == HintMode.OnRequest && numCorrectMoves < GameInfo.Instance.GetActivatedHints());
+               (m_PuzzleInfo.HintMode == HintMode.Manual && numCorrectMoves < GameInfo.Instance.GetActivatedHints());
     }
 
     private bool ShouldRotate(PuzzleSolution.Move move)

@@ -77,9 +77,9 @@ public class RoundedCornersRect : Graphic, ISkinnedElement
 	{
 		if (runeType != RuneType.None)
 		{
-			// Relies on the RuneSelection colours being consecutive and in RuneType order, with
-			// RuneType 1 mapping to RuneSelection1; RuneType 3 gives RuneSelection1 + 2.
-			SetSkinColor(SkinColor.RuneSelection1 + ((int)runeType - 1));
+			// Relies on the RuneColor colours being consecutive and in RuneType order, with
+			// RuneType 1 mapping to RuneColor1; RuneType 3 gives RuneColor1 + 2.
+			SetSkinColor(SkinColor.RuneColor1 + ((int)runeType - 1));
 		}
 	}
 

@@ -62,7 +62,7 @@ public class Tile : BaseTile,
             m_Runes[d].Initialize( m_Board, d, this, UIUtils.TileSpace2BoardSpace(this), m_Board.RunesLayer );
         }
 
-        RoundedRect.SetSkinColor( IsPrimaryColor() ? SkinColor.Tile1 : SkinColor.Tile2 );
+        RoundedRect.SetSkinColor( IsPrimaryColor() ? SkinColor.TilePrimary : SkinColor.TileSecondary );
         // Each tile gets its own material copy so setting _UseAlphaClip does not affect other
         // tiles.
         RoundedRect.material = new Material(RoundedRect.material);

@@ -1,0 +1,253 @@
+// Stand-in for the Unity engine: UI graphics (Graphic, MaskableGraphic, Image, Text, VertexHelper, RectMask2D, LayoutRebuilder). Not the engine; only what the game calls.
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public interface IMaterialModifier { Material GetModifiedMaterial(Material baseMaterial); }
+
+    public struct UIVertex
+    {
+        public Vector3 position;
+        public Color32 color;
+        public Vector2 uv0;
+    }
+
+    /// <summary>The mesh a Graphic fills in OnPopulateMesh: vertices in the graphic's local space and triangles.</summary>
+    public class VertexHelper
+    {
+        internal readonly List<UIVertex> verts = new List<UIVertex>();
+        internal readonly List<int> indices = new List<int>();
+
+        public int currentVertCount { get { return verts.Count; } }
+        public int currentIndexCount { get { return indices.Count; } }
+        public void Clear() { verts.Clear(); indices.Clear(); }
+        public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
+        {
+            verts.Add(new UIVertex { position = position, color = color, uv0 = uv0 });
+        }
+        public void AddVert(UIVertex v) { verts.Add(v); }
+        public void AddTriangle(int idx0, int idx1, int idx2) { indices.Add(idx0); indices.Add(idx1); indices.Add(idx2); }
+        public void AddUIVertexQuad(UIVertex[] quad)
+        {
+            int start = verts.Count;
+            for (int i = 0; i < 4; i++) verts.Add(quad[i]);
+            AddTriangle(start, start + 1, start + 2);
+            AddTriangle(start + 2, start + 3, start);
+        }
+    }
+
+    /// <summary>
+    /// A drawn UI element: its mesh comes from OnPopulateMesh (by default a quad of its rect in its colour),
+    /// it is drawn by UIRender in hierarchy order and hit by the host's pointer when raycastTarget is set.
+    /// </summary>
+    public abstract class Graphic : UIBehaviour
+    {
+        protected static Material s_DefaultUI;
+        protected static Texture2D s_WhiteTexture = new Texture2D(1, 1);
+
+        [SerializeField] protected Color m_Color = Color.white;
+        [SerializeField] protected Material m_Material;
+        [SerializeField] private bool m_RaycastTarget = true;
+
+        internal float fadeAlpha = 1f;          // CrossFadeAlpha (the canvas renderer's alpha)
+        internal bool materialDirty = true;
+        internal bool verticesDirty = true;
+
+        public virtual Color color { get { return m_Color; } set { m_Color = value; SetVerticesDirty(); } }
+        public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
+        /// <summary>UI objects have a RectTransform (added on first use when the object was made with a plain Transform).</summary>
+        public RectTransform rectTransform { get { return UIRender.Rect(this); } }
+        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
+
+        public static Material defaultGraphicMaterial
+        {
+            get { if (s_DefaultUI == null) s_DefaultUI = UIRender.NewMaterial(); return s_DefaultUI; }
+        }
+        public virtual Material defaultMaterial { get { return defaultGraphicMaterial; } }
+        public virtual Material material
+        {
+            get { return m_Material != null ? m_Material : defaultMaterial; }
+            set { m_Material = value; SetMaterialDirty(); }
+        }
+        /// <summary>The material after every IMaterialModifier on this object has had its say.</summary>
+        public virtual Material materialForRendering
+        {
+            get
+            {
+                Material m = material;
+                foreach (Component c in GetComponents<Component>())
+                {
+                    IMaterialModifier mod = c as IMaterialModifier;
+                    if (mod == null) continue;
+                    Behaviour b = c as Behaviour;
+                    if (b != null && !b.isActiveAndEnabled) continue;
+                    m = mod.GetModifiedMaterial(m);
+                }
+                return m;
+            }
+        }
+        public virtual Texture mainTexture { get { return s_WhiteTexture; } }
+
+        public virtual void SetAllDirty() { SetVerticesDirty(); SetMaterialDirty(); }
+        public virtual void SetVerticesDirty() { verticesDirty = true; }
+        public virtual void SetMaterialDirty() { materialDirty = true; }
+        public virtual void SetLayoutDirty() { }
+
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { fadeAlpha = Mathf.Clamp01(alpha); }
+
+        protected override void OnEnable() { base.OnEnable(); SetAllDirty(); }
+
+        protected virtual void OnPopulateMesh(VertexHelper vh)
+        {
+            Rect r = rectTransform != null ? rectTransform.rect : new Rect(0, 0, 0, 0);
+            Color32 c = color;
+            vh.Clear();
+            vh.AddVert(new Vector3(r.xMin, r.yMin), c, new Vector2(0f, 0f));
+            vh.AddVert(new Vector3(r.xMin, r.yMax), c, new Vector2(0f, 1f));
+            vh.AddVert(new Vector3(r.xMax, r.yMax), c, new Vector2(1f, 1f));
+            vh.AddVert(new Vector3(r.xMax, r.yMin), c, new Vector2(1f, 0f));
+            vh.AddTriangle(0, 1, 2);
+            vh.AddTriangle(2, 3, 0);
+        }
+
+        /// <summary>Builds the mesh as the canvas would before drawing, and the material if it is dirty.</summary>
+        internal void Rebuild(VertexHelper vh)
+        {
+            if (materialDirty) { materialDirty = false; Material unused = materialForRendering; }
+            vh.Clear();
+            OnPopulateMesh(vh);
+            verticesDirty = false;
+        }
+
+        /// <summary>Whether the CanvasGroups and ICanvasRaycastFilters on this object and above let the point through.</summary>
+        public virtual bool Raycast(Vector2 sp, Camera eventCamera)
+        {
+            if (!isActiveAndEnabled) return false;
+            bool ignoreParentGroups = false;
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                foreach (Component c in t.GetComponents<Component>())
+                {
+                    ICanvasRaycastFilter filter = c as ICanvasRaycastFilter;
+                    if (filter == null) continue;
+                    Behaviour b = c as Behaviour;
+                    if (b != null && !b.isActiveAndEnabled) continue;
+                    CanvasGroup group = c as CanvasGroup;
+                    if (group != null)
+                    {
+                        if (ignoreParentGroups) continue;
+                        if (group.ignoreParentGroups) ignoreParentGroups = true;
+                    }
+                    if (!filter.IsRaycastLocationValid(sp, eventCamera)) return false;
+                }
+            }
+            return true;
+        }
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+        [SerializeField] private bool m_Maskable = true;
+        public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+        public enum OriginHorizontal { Left, Right }
+        public enum OriginVertical { Bottom, Top }
+
+        [SerializeField] private Sprite m_Sprite;
+        [SerializeField] private Type m_Type = Type.Simple;
+        [SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
+        [SerializeField] private float m_FillAmount = 1f;
+        [SerializeField] private int m_FillOrigin;
+        [SerializeField] private bool m_PreserveAspect;
+
+        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; SetAllDirty(); } }
+        public Type type { get { return m_Type; } set { m_Type = value; SetVerticesDirty(); } }
+        public FillMethod fillMethod { get { return m_FillMethod; } set { m_FillMethod = value; SetVerticesDirty(); } }
+        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
+        public int fillOrigin { get { return m_FillOrigin; } set { m_FillOrigin = value; SetVerticesDirty(); } }
+        public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; SetVerticesDirty(); } }
+
+        public override Texture mainTexture
+        {
+            get { return m_Sprite != null && m_Sprite.texture != null ? (Texture)m_Sprite.texture : s_WhiteTexture; }
+        }
+
+        /// <summary>A quad of the rect; a horizontal or vertical fill cuts it from its origin by fillAmount.</summary>
+        protected override void OnPopulateMesh(VertexHelper vh)
+        {
+            vh.Clear();
+            if (rectTransform == null) return;
+            Rect r = rectTransform.rect;
+            float x0 = r.xMin, x1 = r.xMax, y0 = r.yMin, y1 = r.yMax;
+            if (m_Type == Type.Filled)
+            {
+                if (m_FillAmount <= 0f) return;
+                if (m_FillMethod == FillMethod.Horizontal)
+                {
+                    if (m_FillOrigin == (int)OriginHorizontal.Right) x0 = x1 - (x1 - x0) * m_FillAmount;
+                    else x1 = x0 + (x1 - x0) * m_FillAmount;
+                }
+                else if (m_FillMethod == FillMethod.Vertical)
+                {
+                    if (m_FillOrigin == (int)OriginVertical.Top) y0 = y1 - (y1 - y0) * m_FillAmount;
+                    else y1 = y0 + (y1 - y0) * m_FillAmount;
+                }
+            }
+            Color32 c = color;
+            vh.AddVert(new Vector3(x0, y0), c, new Vector2(0f, 0f));
+            vh.AddVert(new Vector3(x0, y1), c, new Vector2(0f, 1f));
+            vh.AddVert(new Vector3(x1, y1), c, new Vector2(1f, 1f));
+            vh.AddVert(new Vector3(x1, y0), c, new Vector2(1f, 0f));
+            vh.AddTriangle(0, 1, 2);
+            vh.AddTriangle(2, 3, 0);
+        }
+    }
+
+    /// <summary>Holds a string; draws nothing (no fonts here), but still takes raycasts over its rect.</summary>
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] protected string m_Text = string.Empty;
+        [SerializeField] private int m_FontSize = 14;
+
+        public virtual string text
+        {
+            get { return m_Text; }
+            set
+            {
+                string v = value ?? string.Empty;
+                if (m_Text == v) return;
+                m_Text = v;
+                SetVerticesDirty();
+            }
+        }
+        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; SetVerticesDirty(); } }
+
+        protected override void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
+    }
+
+    /// <summary>Clips the drawing of the graphics below it to its rect, and raycasts outside its rect.</summary>
+    public class RectMask2D : UIBehaviour, ICanvasRaycastFilter
+    {
+        /// <summary>UI objects have a RectTransform (added on first use when the object was made with a plain Transform).</summary>
+        public RectTransform rectTransform { get { return UIRender.Rect(this); } }
+
+        public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
+        {
+            if (!isActiveAndEnabled || rectTransform == null) return true;
+            return RectTransformUtility.RectangleContainsScreenPoint(rectTransform, sp, eventCamera);
+        }
+    }
+
+    /// <summary>No layout groups here: layout is whatever positions MainScene set, so a rebuild changes nothing.</summary>
+    public static class LayoutRebuilder
+    {
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
+        public static void MarkLayoutForRebuild(RectTransform rect) { }
+    }
+}
