@@ -66,7 +66,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!isPlaying) return m_Paused ? m_Position : m_Position;
+                if (!isPlaying) return m_Position;
                 float pos = m_StartPos + Elapsed;
                 return m_Loop && Length > 0f ? ((pos % Length) + Length) % Length : Mathf.Clamp(pos, 0f, Length);
             }
@@ -90,6 +90,7 @@ namespace UnityEngine
             m_Paused = false;
             m_Start = time;
             m_StartPos = m_Position;
+            m_Position = 0f;
             Host.PlayedClips.Add(m_Clip.name);
         }
         public void SetScheduledStartTime(double time) { if (m_Playing) m_Start = time; }

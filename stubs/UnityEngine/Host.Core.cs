@@ -72,6 +72,20 @@ namespace UnityEngine
         // One frame: time, Start, Update, animators, LateUpdate, OnPostRender on camera objects, destroys.
         public static void RunFrame()
         {
+            World.s_Errors.Clear();
+            World.s_CollectErrors = true;
+            try { Frame(); }
+            finally { World.s_CollectErrors = false; }
+            if (World.s_Errors.Count > 0)
+            {
+                var first = World.s_Errors[0];
+                World.s_Errors.Clear();
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(first).Throw();
+            }
+        }
+
+        static void Frame()
+        {
             Time.Advance(FrameStep);
             Input.BeginFrame();
 

@@ -276,8 +276,18 @@ namespace UnityEngine
         {
             var m = Method(c.GetType(), name);
             if (m == null) return false;
-            m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, null, null);
+            Invoke(m, c, null);
             return true;
+        }
+
+        // During a frame an exception is logged and the frame goes on (as Unity does); the host rethrows it after the frame.
+        internal static bool s_CollectErrors;
+        internal static readonly List<Exception> s_Errors = new List<Exception>();
+        static void Invoke(MethodInfo m, object target, object[] args)
+        {
+            if (!s_CollectErrors) { m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null); return; }
+            try { m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null); }
+            catch (Exception e) { Debug.LogException(e); s_Errors.Add(e); }
         }
 
         internal static void SendMessage(GameObject go, string name, object arg)
@@ -303,7 +313,7 @@ namespace UnityEngine
                             if (a != null || !pt.IsValueType) { found = m; args = new[] { a }; break; }
                         }
                     }
-                    if (found != null) { found.Invoke(c, BindingFlags.DoNotWrapExceptions, null, args, null); break; }
+                    if (found != null) { Invoke(found, c, args); break; }
                 }
             }
         }

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The game keeps static singletons, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as a player would: a reset engine, a fresh save folder, MainScene loaded and the
+/// intro played out, then the host's input.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string SaveFolder;
+
+    protected GameTest()
+    {
+        SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        ResetServices();
+        Launch();
+    }
+
+    /// <summary>
+    /// Resets the engine and loads the game with the same save folder, as a restart would.
+    /// </summary>
+    protected void Launch(float seconds = 6f)
+    {
+        Host.Reset();
+        Host.SetPersistentDataPath(SaveFolder);
+        Host.Load(typeof(MainScene).Assembly);
+        Host.RunSeconds(seconds);
+    }
+
+    protected static void ResetServices()
+    {
+        Billing.Store.ResetForTest();
+        UnityEngine.Advertisements.Advertisement.ResetForTest();
+        GooglePlayManager.ResetForTest();
+        AndroidSocialGate.ResetForTest();
+    }
+
+    protected static GameInfo Info { get { return GameInfo.Instance; } }
+
+    protected static Board Board { get { return CanvasManager.Instance.GamePanel.Board; } }
+
+    protected static Tile TileAt(int x, int y)
+    {
+        return Board.GetTileAtNoCheck(x, y);
+    }
+
+    protected static string TileName(int x, int y)
+    {
+        return "Tile(" + x + "," + y + ")";
+    }
+
+    protected static Token ActiveToken
+    {
+        get { return Board.GetTokenManager().GetActiveToken(); }
+    }
+
+    protected static bool Shows(string text)
+    {
+        return Host.VisibleTexts().Any(t => t.Contains(text));
+    }
+
+    /// <summary>
+    /// Sets the current puzzle through the stored progress, then restarts so the game opens on it.
+    /// </summary>
+    protected void RestartAt(int puzzleIndex)
+    {
+        Info.SetCurrentPuzzleIndex(puzzleIndex);
+        Launch();
+    }
+
+    public void Dispose()
+    {
+        Host.Reset();
+        try { Directory.Delete(SaveFolder, true); } catch (IOException) { }
+    }
+}
