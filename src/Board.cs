@@ -405,10 +405,10 @@ public class Board : MonoBehaviour
         RuneType r1 = t1.IsClearPending(dimension) ? RuneType.None : t1.GetRuneType(dimension);
         RuneType r2 = t2.IsClearPending(dimension) ? RuneType.None : t2.GetRuneType(dimension);
 
-        // Only patterns with an empty end are accepted: [_, A, A] or [A, A, _]. A gap in the
-        // middle, [A, _, A], is not counted. Because && binds tighter than ||, each side of the ||
-        // is one whole pattern.
+        // The patterns are [_, A, A], [A, _, A] and [A, A, _]. Because && binds tighter than ||,
+        // each side of the || is one whole pattern.
         if (r0 == RuneType.None && r1 != RuneType.None && r1 == r2 ||
+            r1 == RuneType.None && r0 != RuneType.None && r0 == r2 ||
             r2 == RuneType.None && r1 != RuneType.None && r1 == r0)
         {
             return true;

@@ -92,6 +92,7 @@ public class HorizontalSlidePanel : MonoBehaviour, IDragHandler, IBeginDragHandl
 	{
 		m_CurrentPanel = index;
 		OnPageChange.Invoke();
+		UpdatePageIndicators();
 	}
 
 	public int GetCurrentPanel()

@@ -28,8 +28,8 @@ public static class MainScene
         s_Prefabs.SetParent(root.transform, false);
         s_Prefabs.gameObject.SetActive(false);
 
-        // The canvas layers the managers point at exist first; their components come later, so they
-        // wake after the managers.
+        // The canvas layers the managers point at exist first; the canvas moves after the managers
+        // below, so its components wake after them (activation wakes in hierarchy order).
         RectTransform canvas = NewRect("Canvas", root.transform, Vector2.zero, SCREEN);
         canvas.position = new Vector3(SCREEN.x * 0.5f, SCREEN.y * 0.5f, 0.0f);
         RectTransform background = NewRect("Background", canvas, Vector2.zero, SCREEN);
@@ -63,6 +63,7 @@ public static class MainScene
         bubbleManager.BubbleCategories = new BubbleCategory[] { BubbleCategory("Bubble", 12, 30.0f) };
 
         IAPManager iapManager = NewObject<IAPManager>("IAPManager", root.transform);
+        canvas.SetAsLastSibling();
 
         // The canvas
         Canvas mainCanvas = canvas.gameObject.AddComponent<Canvas>();
@@ -97,6 +98,7 @@ public static class MainScene
         EndGamePanel endGamePanel = BuildEndGamePanel(canvas, gamePanel);
         endGamePanel.SkinUnlockPanel = BuildSkinUnlockPanel(canvas, gamePanel);
         endGamePanel.RatePanel = BuildRatePanel(canvas);
+        endGamePanel.RatePanel.GamePanel = gamePanel;
         CreditsPanel creditsPanel = BuildCreditsPanel(canvas);
         NoAdsPanel noAdsPanel = BuildNoAdsPanel(canvas, iapManager);
         StartupSequencePanel startupSequencePanel = BuildStartupSequencePanel(canvas, gamePanel);
@@ -242,7 +244,8 @@ public static class MainScene
 
     private static GameObject RuneLongShadowPrefab(string name, ShadowType shadowType)
     {
-        Image image = NewImage<Image>(name, s_Prefabs, Vector2.zero, Vector2.zero, new Color(0.0f, 0.0f, 0.0f, 0.2f));
+        SkinnedImage image = NewImage<SkinnedImage>(name, s_Prefabs, Vector2.zero, Vector2.zero, new Color(0.0f, 0.0f, 0.0f, 0.2f));
+        image.SkinColor = SkinColor.ShadowTop;
         RuneLongShadow shadow = image.gameObject.AddComponent<RuneLongShadow>();
         shadow.ShadowType = shadowType;
         return shadow.gameObject;
@@ -302,17 +305,44 @@ public static class MainScene
         return fx.gameObject;
     }
 
-    private static GameObject HintPrefab(string name, HintType type, Vector2 pivot, Vector2 size)
+    /// <summary>
+    /// The move hint: an arrow from its pivot, as long as the board makes it.
+    /// </summary>
+    private static GameObject HintMovePrefab()
     {
-        RectTransform fx = NewRect(name, s_Prefabs, Vector2.zero, size);
-        fx.pivot = pivot;
+        RectTransform fx = NewRect("HintMove", s_Prefabs, Vector2.zero, new Vector2(100.0f, 10.0f));
+        fx.pivot = new Vector2(0.0f, 0.5f);
+        // The image is on the effect itself, so it takes the length the board gives it.
+        SkinnedImage image = fx.gameObject.AddComponent<SkinnedImage>();
+        image.raycastTarget = false;
+        image.SkinColor = SkinColor.Hint;
+        return NewHintFX(fx, HintType.Move, new SkinnedImage[] { image });
+    }
+
+    /// <summary>
+    /// The turn and undo hints: a frame around the token or the undo button.
+    /// </summary>
+    private static GameObject HintFramePrefab(string name, HintType type, float size)
+    {
+        RectTransform fx = NewRect(name, s_Prefabs, Vector2.zero, new Vector2(size, size));
+        SkinnedImage[] sides = new SkinnedImage[4];
+        for (int i = 0; i < 4; ++i)
+        {
+            bool vertical = i >= 2;
+            float offset = (i % 2 == 0 ? -0.5f : 0.5f) * size;
+            sides[i] = NewImage<SkinnedImage>(name + "Side" + i, fx, vertical ? new Vector2(offset, 0.0f) : new Vector2(0.0f, offset),
+                vertical ? new Vector2(8.0f, size) : new Vector2(size, 8.0f), Color.white);
+            sides[i].SkinColor = SkinColor.Hint;
+        }
+        return NewHintFX(fx, type, sides);
+    }
+
+    private static GameObject NewHintFX(RectTransform fx, HintType type, SkinnedImage[] images)
+    {
         HintFX hintFX = fx.gameObject.AddComponent<HintFX>();
         hintFX.Type = type;
-        SkinnedImage image = NewImage<SkinnedImage>(name + "Image", fx, Vector2.zero, size, new Color(1.0f, 1.0f, 1.0f, 0.6f));
-        image.rectTransform.pivot = pivot;
-        image.SkinColor = SkinColor.Hint;
-        hintFX.Images = new SkinnedImage[] { image };
-        AddAnimator(hintFX, new AnimationClip(name, 1.0f, At(0.1f, "OnPlaySound")));
+        hintFX.Images = images;
+        AddAnimator(hintFX, new AnimationClip(fx.name, 1.0f, At(0.1f, "OnPlaySound")));
         return fx.gameObject;
     }
 
@@ -332,7 +362,7 @@ public static class MainScene
         gamePanel.Board = BuildBoard(panel);
 
         gamePanel.PuzzleModeTokens = new Token[3];
-        Vector2[] tokenPositions = { new Vector2(0.0f, -390.0f), new Vector2(170.0f, -390.0f), new Vector2(250.0f, -390.0f) };
+        Vector2[] tokenPositions = { new Vector2(0.0f, -460.0f), new Vector2(170.0f, -460.0f), new Vector2(250.0f, -460.0f) };
         for (int i = 0; i < 3; ++i)
         {
             Image image = NewImage<Image>("Token" + i, panel, tokenPositions[i], new Vector2(100.0f, 100.0f), Color.clear);
@@ -365,17 +395,20 @@ public static class MainScene
         tutorial.raycastTarget = true;
         TutorialPanel tutorialPanel = tutorial.gameObject.AddComponent<TutorialPanel>();
         tutorialPanel.GamePanel = gamePanel;
-        NewImage<Image>("TutorialBackground", tutorial.transform, new Vector2(0.0f, -390.0f), new Vector2(720.0f, 240.0f), new Color(0.0f, 0.0f, 0.0f, 0.5f));
-        tutorialPanel.TutorialText = NewText<LocalizedText>("TutorialText", tutorial.transform, new Vector2(0.0f, -370.0f), new Vector2(660.0f, 160.0f), "");
-        tutorialPanel.TutorialTap = NewRounded("TutorialTap", tutorial.transform, new Vector2(0.0f, -480.0f), new Vector2(40.0f, 40.0f), SkinColor.ButtonContent, Color.white);
+        NewImage<Image>("TutorialBackground", tutorial.transform, new Vector2(0.0f, -300.0f), new Vector2(720.0f, 240.0f), new Color(0.0f, 0.0f, 0.0f, 0.5f));
+        tutorialPanel.TutorialText = NewText<LocalizedText>("TutorialText", tutorial.transform, new Vector2(0.0f, -280.0f), new Vector2(660.0f, 160.0f), "");
+        tutorialPanel.TutorialTap = NewRounded("TutorialTap", tutorial.transform, new Vector2(0.0f, -390.0f), new Vector2(40.0f, 40.0f), SkinColor.ButtonContent, Color.white);
         tutorialPanel.TutorialTap.GlobalRoundedness = 1.0f;
-        tutorialPanel.Animator = AddAnimator(tutorialPanel,
-            new AnimationClip("TutorialPanelOpen", 0.3f),
-            new AnimationClip("TutorialPanelSwitch", 0.4f, At(0.2f, "OnSwitchText")),
+        // Open leaves the text transparent for its clip to fade in; a switch fades it out and in.
+        AnimationClip open = new AnimationClip("TutorialPanelOpen", 0.3f);
+        open.SetCurve("TutorialText", typeof(Text), "m_Color.a", AnimationCurve.Linear(0.0f, 0.0f, 0.3f, 1.0f));
+        AnimationClip switchText = new AnimationClip("TutorialPanelSwitch", 0.4f, At(0.2f, "OnSwitchText"));
+        switchText.SetCurve("TutorialText", typeof(Text), "m_Color.a", new AnimationCurve(new Keyframe(0.0f, 1.0f), new Keyframe(0.2f, 0.0f), new Keyframe(0.4f, 1.0f)));
+        tutorialPanel.Animator = AddAnimator(tutorialPanel, open, switchText,
             new AnimationClip("TutorialPanelClose", 0.3f, At(0.28f, "OnAnimationEnd")));
         gamePanel.TutorialPanel = tutorialPanel;
 
-        RectTransform special = NewRect("SpecialTutorialPanel", panel, new Vector2(0.0f, -390.0f), new Vector2(720.0f, 200.0f), false);
+        RectTransform special = NewRect("SpecialTutorialPanel", panel, new Vector2(0.0f, -300.0f), new Vector2(720.0f, 200.0f), false);
         NewText<LocalizedText>("SpecialTutorialText", special, Vector2.zero, new Vector2(660.0f, 160.0f), "%TutorialUndo");
         gamePanel.SpecialTutorialPanel = special.gameObject;
 
@@ -397,9 +430,9 @@ public static class MainScene
         board.DragLayer = NewRect("DragLayer", rect, Vector2.zero, Vector2.zero);
         board.HintsLayer = NewRect("HintsLayer", rect, Vector2.zero, Vector2.zero);
         board.LineClearFXPrefab = LineClearFXPrefab();
-        board.HintMovePrefab = HintPrefab("HintMove", HintType.Move, new Vector2(0.0f, 0.5f), new Vector2(100.0f, 10.0f));
-        board.HintRotatePrefab = HintPrefab("HintRotate", HintType.Rotate, new Vector2(0.5f, 0.5f), new Vector2(160.0f, 160.0f));
-        board.HintUndoPrefab = HintPrefab("HintUndo", HintType.Undo, new Vector2(0.5f, 0.5f), new Vector2(130.0f, 130.0f));
+        board.HintMovePrefab = HintMovePrefab();
+        board.HintRotatePrefab = HintFramePrefab("HintRotate", HintType.Rotate, 170.0f);
+        board.HintUndoPrefab = HintFramePrefab("HintUndo", HintType.Undo, 130.0f);
         return board;
     }
 
@@ -446,12 +479,14 @@ public static class MainScene
         RectTransform menu = NewRect("Menu", panel, Vector2.zero, SCREEN);
         menuPanel.MenuTransform = menu;
 
-        // Pages sit one screen apart, left to right: options, main, skins. The sliding panel's
-        // position is minus one screen per page, so page 1 starts on screen.
-        RectTransform slide = NewRect("MenuSlide", menu, Vector2.zero, SCREEN);
+        // Pages sit one screen apart, left to right: options, main, skins. As in the scene, the
+        // sliding panel's origin is the screen's left edge and page n starts n screens to its right,
+        // so moving the panel by minus n screens shows page n; pages off screen fade out.
+        RectTransform slide = NewRect("MenuSlide", menu, new Vector2(-SCREEN.x * 0.5f, 0.0f), SCREEN);
         HorizontalSlidePanel slidePanel = slide.gameObject.AddComponent<HorizontalSlidePanel>();
-        slidePanel.SlidingPanel = NewRect("MenuPages", slide, new Vector2(-SCREEN.x, 0.0f), new Vector2(SCREEN.x * 3.0f, SCREEN.y));
+        slidePanel.SlidingPanel = NewRect("MenuPages", slide, new Vector2(-SCREEN.x, 0.0f), Vector2.zero);
         slidePanel.InitialPanel = 1;
+        slidePanel.FadeInactivePages = true;
         slidePanel.EnabledDotColor = SkinColor.MenuEmphasized;
         slidePanel.DisabledDotColor = SkinColor.MenuBase;
         RectTransform dots = NewRect("PageDots", menu, new Vector2(0.0f, -620.0f), new Vector2(200.0f, 20.0f));
@@ -467,12 +502,14 @@ public static class MainScene
     }
 
     /// <summary>
-    /// A page of the menu: one screen, see-through, taking the pointer so it can be swiped.
+    /// A page of the menu: one screen, see-through, taking the pointer so it can be swiped; its
+    /// canvas group lets the slide panel fade it out while it is off screen.
     /// </summary>
     private static RectTransform NewPage(string name, HorizontalSlidePanel slidePanel, int index)
     {
-        Image page = NewImage<Image>(name, slidePanel.SlidingPanel, new Vector2(SCREEN.x * index, 0.0f), SCREEN, Color.clear);
+        Image page = NewImage<Image>(name, slidePanel.SlidingPanel, new Vector2(SCREEN.x * (index + 0.5f), 0.0f), SCREEN, Color.clear);
         page.raycastTarget = true;
+        page.gameObject.AddComponent<CanvasGroup>();
         return page.rectTransform;
     }
 
@@ -937,7 +974,8 @@ public static class MainScene
     /// </summary>
     private static LongShadow NewLongShadow(string name, Transform parent, RectTransform parentTransform, RoundedCornersRect roundedRect, ShadowType shadowType)
     {
-        Image image = NewImage<Image>(name, parent, Vector2.zero, Vector2.zero, new Color(0.0f, 0.0f, 0.0f, 0.2f));
+        SkinnedImage image = NewImage<SkinnedImage>(name, parent, Vector2.zero, Vector2.zero, new Color(0.0f, 0.0f, 0.0f, 0.2f));
+        image.SkinColor = SkinColor.ShadowTop;
         LongShadow shadow = image.gameObject.AddComponent<LongShadow>();
         shadow.ParentTransform = parentTransform;
         shadow.RoundedRect = roundedRect;

@@ -2,11 +2,12 @@ using UnityEngine;
 
 /// <summary>
 /// Asks the player to rate the game. RateButton opens the store page and DontRateButton declines;
-/// both close the panel.
+/// both close the panel, and the next puzzle follows.
 /// </summary>
 public class RatePanel : MonoBehaviour
 {
     public Animator Animator;
+    public GamePanel GamePanel;
 
     public void Open()
     {
@@ -22,5 +23,6 @@ public class RatePanel : MonoBehaviour
     public void OnAnimationEnd()
     {
         gameObject.SetActive(false);
+        GamePanel.GetPuzzleManager().OnNextPuzzle(true);
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +34,22 @@ public abstract class GameTest : IDisposable
         Host.SetPersistentDataPath(SaveFolder);
         Host.Load(typeof(MainScene).Assembly);
         Host.RunSeconds(seconds);
+        WaitForPuzzle();
+    }
+
+    /// <summary>
+    /// A generated puzzle is made on its own thread in real time, while the frames here run at once:
+    /// runs frames, a little apart, until the game has its puzzle.
+    /// </summary>
+    protected static void WaitForPuzzle()
+    {
+        PuzzleManager manager = CanvasManager.Instance.GamePanel.GetPuzzleManager();
+        Stopwatch clock = Stopwatch.StartNew();
+        while (manager.GetPuzzleInfo() == null && clock.ElapsedMilliseconds < 20000)
+        {
+            Thread.Sleep(10);
+            Host.RunFrame();
+        }
     }
 
     protected static void ResetServices()
