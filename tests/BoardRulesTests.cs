@@ -9,16 +9,6 @@ public class BoardRulesTests : GameTest
 {
     const RuneType A = RuneType.Color1, B = RuneType.Color2, C = RuneType.Color3, _ = RuneType.None;
 
-    void Open(int puzzle)
-    {
-        RestartAt(puzzle);
-        for (int i = 0; i < 10 && CanvasManager.Instance.GamePanel.TutorialPanel.IsOpened(); i++)
-        {
-            Host.Tap("TutorialPanel");
-            Host.RunSeconds(1f);
-        }
-        Host.RunSeconds(1f);
-    }
 
     static void Set(int x, int y, RuneType h, RuneType v)
     {

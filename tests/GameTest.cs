@@ -74,6 +74,24 @@ public abstract class GameTest : IDisposable
         return "Tile(" + x + "," + y + ")";
     }
 
+    protected static void AssertRunes(int x, int y, RuneType h, RuneType v)
+    {
+        Assert.Equal(h, TileAt(x, y).GetRuneType(0));
+        Assert.Equal(v, TileAt(x, y).GetRuneType(1));
+    }
+
+    /// <summary>
+    /// The board has the puzzle's shape and runes.
+    /// </summary>
+    protected static void AssertBoardShows(PuzzleInfo puzzle)
+    {
+        for (int i = 0; i < 9; i++)
+        {
+            Assert.Equal(puzzle.BoardShape[i], TileAt(i % 3, i / 3).IsAvailable());
+            AssertRunes(i % 3, i / 3, puzzle.HRunes[i], puzzle.VRunes[i]);
+        }
+    }
+
     protected static Token ActiveToken
     {
         get { return Board.GetTokenManager().GetActiveToken(); }
@@ -91,6 +109,33 @@ public abstract class GameTest : IDisposable
     {
         Info.SetCurrentPuzzleIndex(puzzleIndex);
         Launch();
+    }
+
+    /// <summary>
+    /// Opens a puzzle (forward only: a restart opens the last unlocked one), taps its tutorial
+    /// texts away and waits until the board takes input.
+    /// </summary>
+    protected void Open(int puzzle)
+    {
+        RestartAt(puzzle);
+        CloseTutorial();
+        for (int i = 0; i < 10 && Board.IsInputLocked(); i++)
+        {
+            Host.RunSeconds(1f);
+        }
+        Assert.False(Board.IsInputLocked());
+    }
+
+    /// <summary>
+    /// Taps the open tutorial's texts away, as a player would.
+    /// </summary>
+    protected static void CloseTutorial()
+    {
+        for (int i = 0; i < 10 && CanvasManager.Instance.GamePanel.TutorialPanel.IsOpened(); i++)
+        {
+            Host.Tap("TutorialPanel");
+            Host.RunSeconds(1f);
+        }
     }
 
     public void Dispose()

@@ -13,15 +13,9 @@ public class GeneratedPuzzleTests : GameTest
         return CanvasManager.Instance.GamePanel.GetPuzzleManager().GetPuzzleInfo();
     }
 
-    static void AssertBoardShows(PuzzleInfo puzzle)
+    static void AssertBoardAndTokenShow(PuzzleInfo puzzle)
     {
-        for (int i = 0; i < 9; ++i)
-        {
-            Tile tile = TileAt(i % 3, i / 3);
-            Assert.Equal(puzzle.BoardShape[i], tile.IsAvailable());
-            Assert.Equal(puzzle.HRunes[i], tile.GetRuneType(0));
-            Assert.Equal(puzzle.VRunes[i], tile.GetRuneType(1));
-        }
+        AssertBoardShows(puzzle);
         Assert.Equal(puzzle.Tokens[0].HorizontalRuneType, ActiveToken.GetRuneType(0));
         Assert.Equal(puzzle.Tokens[0].VerticalRuneType, ActiveToken.GetRuneType(1));
     }
@@ -38,7 +32,7 @@ public class GeneratedPuzzleTests : GameTest
         // The board holds the index's generated puzzle, one with a solution that plays out.
         PuzzleInfo expected = PuzzleRulesTests.GenerateAsync(Info.RandomPuzzleSettings, index);
         Assert.True(PuzzleRulesTests.SamePuzzle(expected, played));
-        AssertBoardShows(expected);
+        AssertBoardAndTokenShow(expected);
         Assert.NotEmpty(played.Solutions);
         Assert.True(PuzzleRulesTests.Replay(played, played.Solutions[0]));
         Assert.False(Board.IsInputLocked());
@@ -46,6 +40,6 @@ public class GeneratedPuzzleTests : GameTest
         // Started again, the same index gives the same board.
         Launch();
         WaitForBuiltPuzzle();
-        AssertBoardShows(expected);
+        AssertBoardAndTokenShow(expected);
     }
 }

@@ -18,20 +18,10 @@ public class LaunchTests : GameTest
         Assert.True(CanvasManager.Instance.GamePanel.gameObject.activeInHierarchy);
         Assert.Equal("1", CanvasManager.Instance.GamePanel.PuzzleNumberText.text);
         PuzzleInfo puzzle = Info.TrainingPuzzles[0];
-        for (int i = 0; i < 9; ++i)
-        {
-            Tile tile = TileAt(i % 3, i / 3);
-            Assert.Equal(puzzle.BoardShape[i], tile.IsAvailable());
-            Assert.Equal(puzzle.HRunes[i], tile.GetRuneType(0));
-            Assert.Equal(puzzle.VRunes[i], tile.GetRuneType(1));
-        }
+        AssertBoardShows(puzzle);
         Assert.Equal(puzzle.Tokens[0].HorizontalRuneType, ActiveToken.GetRuneType(0));
         Assert.True(Board.IsInputLocked());
-        while (CanvasManager.Instance.GamePanel.TutorialPanel.IsOpened())
-        {
-            Host.Tap("TutorialPanel");
-            Host.RunSeconds(1f);
-        }
+        CloseTutorial();
         Assert.False(Board.IsInputLocked());
     }
 }

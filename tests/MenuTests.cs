@@ -9,14 +9,6 @@ public class MenuTests : GameTest
 
     static HorizontalSlidePanel Pages { get { return Menu.HorizontalSlidePanel; } }
 
-    static void CloseTutorial()
-    {
-        while (CanvasManager.Instance.GamePanel.TutorialPanel.IsOpened())
-        {
-            Host.Tap("TutorialPanel");
-            Host.RunSeconds(1f);
-        }
-    }
 
     static void TapAndWait(string name, float seconds = 1f)
     {
@@ -31,17 +23,6 @@ public class MenuTests : GameTest
         SkinnedImage[] dots = Pages.PageIndicators.GetComponentsInChildren<SkinnedImage>();
         int[] on = Enumerable.Range(0, dots.Length).Where(i => dots[i].color == lit).ToArray();
         return on.Length == 1 ? on[0] : -1;
-    }
-
-    static bool BoardShows(PuzzleInfo puzzle)
-    {
-        for (int i = 0; i < 9; ++i)
-        {
-            Tile tile = TileAt(i % 3, i / 3);
-            if (tile.IsAvailable() != puzzle.BoardShape[i] || tile.GetRuneType(0) != puzzle.HRunes[i] || tile.GetRuneType(1) != puzzle.VRunes[i])
-                return false;
-        }
-        return true;
     }
 
     // A second skin, bought with credits as the skin unlock would, so the skins page is offered.
@@ -98,13 +79,13 @@ public class MenuTests : GameTest
         TapAndWait("PreviousPuzzleButton", 2f);
         Assert.Equal("3", Menu.PuzzleNumberText.text);
         Assert.Equal(2, Info.GetCurrentPuzzleIndex());
-        Assert.True(BoardShows(Info.TrainingPuzzles[2]));
+        AssertBoardShows(Info.TrainingPuzzles[2]);
 
         Host.Hold("PreviousPuzzleButton", 1.5f);
         Host.RunSeconds(2f);
         Assert.Equal("1", Menu.PuzzleNumberText.text);
         Assert.Equal(0, Info.GetCurrentPuzzleIndex());
-        Assert.True(BoardShows(Info.TrainingPuzzles[0]));
+        AssertBoardShows(Info.TrainingPuzzles[0]);
         Assert.False(Menu.PreviousLevelButton.gameObject.activeSelf);
 
         // Holding next goes no further than the last unlocked puzzle.
@@ -113,7 +94,7 @@ public class MenuTests : GameTest
         Assert.Equal("4", Menu.PuzzleNumberText.text);
         Assert.Equal(3, Info.GetCurrentPuzzleIndex());
         Assert.Equal(3, Info.GetLastUnlockedPuzzleIndex());
-        Assert.True(BoardShows(Info.TrainingPuzzles[3]));
+        AssertBoardShows(Info.TrainingPuzzles[3]);
     }
 
     [Fact]
@@ -216,6 +197,6 @@ public class MenuTests : GameTest
         Assert.NotEmpty(GooglePlayManager.Instance.UnlockedAchievements);
         Assert.False(Host.FindAny("SkinUnlockPanel").activeSelf);
         Assert.Equal("2", CanvasManager.Instance.GamePanel.PuzzleNumberText.text);
-        Assert.True(BoardShows(Info.TrainingPuzzles[1]));
+        AssertBoardShows(Info.TrainingPuzzles[1]);
     }
 }

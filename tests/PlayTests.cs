@@ -7,25 +7,6 @@ using Xunit;
 /// </summary>
 public class PlayTests : GameTest
 {
-    // Opens a training puzzle, taps its tutorial texts away and waits until the board takes input.
-    void Open(int puzzle)
-    {
-        RestartAt(puzzle);
-        for (int i = 0; i < 10 && CanvasManager.Instance.GamePanel.TutorialPanel.IsOpened(); i++)
-        {
-            Host.Tap("TutorialPanel");
-            Host.RunSeconds(1f);
-        }
-        Host.RunSeconds(1f);
-        Assert.False(Board.IsInputLocked());
-    }
-
-    static void AssertRunes(int x, int y, RuneType h, RuneType v)
-    {
-        Assert.Equal(h, TileAt(x, y).GetRuneType(0));
-        Assert.Equal(v, TileAt(x, y).GetRuneType(1));
-    }
-
     [Fact]
     public void Drop_TapOnAFreeTilePlacesTheTokenAdvancesTheQueueAndCanBeUndone()
     {

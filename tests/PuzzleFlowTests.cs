@@ -9,36 +9,6 @@ using Xunit;
 public abstract class PuzzleFlowTest : GameTest
 {
     protected static GamePanel Panel { get { return CanvasManager.Instance.GamePanel; } }
-
-    // Opens a puzzle (forward only: a restart opens the last unlocked one), taps its tutorial texts
-    // away and waits until the board takes input.
-    protected void Open(int puzzle)
-    {
-        RestartAt(puzzle);
-        for (int i = 0; i < 10 && (Panel.TutorialPanel.IsOpened() || Board.IsInputLocked() || Panel.GetPuzzleManager().GetPuzzleInfo() == null); i++)
-        {
-            if (Panel.TutorialPanel.IsOpened())
-            {
-                Host.Tap("TutorialPanel");
-            }
-            Host.RunSeconds(1f);
-        }
-        Assert.False(Board.IsInputLocked());
-    }
-
-    protected static void AssertRunes(int x, int y, RuneType h, RuneType v)
-    {
-        Assert.Equal(h, TileAt(x, y).GetRuneType(0));
-        Assert.Equal(v, TileAt(x, y).GetRuneType(1));
-    }
-
-    protected static void AssertBoardIs(PuzzleInfo puzzle)
-    {
-        for (int i = 0; i < 9; i++)
-        {
-            AssertRunes(i % 3, i / 3, puzzle.HRunes[i], puzzle.VRunes[i]);
-        }
-    }
 }
 
 /// <summary>
@@ -57,7 +27,7 @@ public class PuzzleFlowTests : PuzzleFlowTest
         AssertRunes(0, 0, RuneType.None, RuneType.Color1);
         Host.Tap("UndoButton");
         Host.RunSeconds(2f);
-        AssertBoardIs(puzzle);
+        AssertBoardShows(puzzle);
         Assert.Equal(puzzle.Tokens[0].HorizontalRuneType, ActiveToken.GetRuneType(0));
         Assert.Contains(Host.PlayedClips, c => c.Contains("UndoClearLine"));
 

@@ -28,11 +28,7 @@ public class ServiceTests : GameTest
         Host.RunSeconds(5f);
         WaitForPuzzle();
         RunUntil(() => Game.GetPuzzleManager().GetPuzzleInfo() != null && Board.IsReady());
-        while (Game.TutorialPanel.IsOpened())
-        {
-            Host.Tap("TutorialPanel");
-            Host.RunSeconds(1f);
-        }
+        CloseTutorial();
         RunUntil(() => !Board.IsInputLocked());
     }
 

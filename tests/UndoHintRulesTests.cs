@@ -67,7 +67,7 @@ public class UndoHintRulesTests : PuzzleFlowTest
         // Then the first drop: the board as it began, the first token turned as it was dropped, the
         // second as it was last turned.
         Undo();
-        AssertBoardIs(puzzle);
+        AssertBoardShows(puzzle);
         Assert.False(TileAt(1, 1).AreRunesSwapped());
         Assert.Equal(first.VerticalRuneType, ActiveToken.GetRuneType(0));
         Assert.True(ActiveToken.IsRotated());
@@ -80,7 +80,7 @@ public class UndoHintRulesTests : PuzzleFlowTest
         Host.Drag(TileName(0, 0), TileName(1, 1));
         Host.RunSeconds(2f);
         Undo();
-        AssertBoardIs(Info.TrainingPuzzles[3]);
+        AssertBoardShows(Info.TrainingPuzzles[3]);
         Assert.Equal(Info.TrainingPuzzles[3].Tokens[0].HorizontalRuneType, ActiveToken.GetRuneType(0));
 
         // Past the training, a drop counts for the drops mission, an undoable count: undo takes it back.
@@ -143,7 +143,7 @@ public class UndoHintRulesTests : PuzzleFlowTest
         Assert.False(Board.IsShowingHint());
         Host.Find("HintButton").GetComponent<HintButton>().OnUseHint();
         Host.RunSeconds(2f);
-        AssertBoardIs(puzzle);
+        AssertBoardShows(puzzle);
 
         PuzzleSolution.Move move = puzzle.Solutions[0].Moves[0];
         if (move.Rotate)
