@@ -298,11 +298,25 @@ public static class MainScene
         LineClearFX lineClearFX = fx.gameObject.AddComponent<LineClearFX>();
         lineClearFX.RoundedRect = NewRounded("LineClearRect", fx, Vector2.zero, new Vector2(290.0f, 60.0f), SkinColor.None, Color.white);
         lineClearFX.RoundedRect.GlobalRoundedness = 1.0f;
+        // The rect stretches over the effect, so that LateUpdate sizes it by Scale.
+        lineClearFX.RoundedRect.rectTransform.anchorMin = Vector2.zero;
+        lineClearFX.RoundedRect.rectTransform.anchorMax = Vector2.one;
         AddAnimator(lineClearFX,
-            new AnimationClip("Highlight", 0.3f, At(0.28f, "OnHighlightEnd")),
-            new AnimationClip("Clear", 0.3f, At(0.28f, "OnAnimationEnd")),
-            new AnimationClip("Undo", 0.3f, At(0.28f, "OnAnimationEnd")));
+            ScaleClip(new AnimationClip("Highlight", 0.3f, At(0.28f, "OnHighlightEnd")), 0.0f, 1.0f),
+            ScaleClip(new AnimationClip("Clear", 0.3f, At(0.28f, "OnAnimationEnd")), 1.0f, 0.0f),
+            ScaleClip(new AnimationClip("Undo", 0.3f, At(0.28f, "OnAnimationEnd")), 0.0f, 1.0f));
         return fx.gameObject;
+    }
+
+    /// <summary>
+    /// A line-clear clip that takes the effect's Scale from one size to another.
+    /// </summary>
+    private static AnimationClip ScaleClip(AnimationClip clip, float from, float to)
+    {
+        AnimationCurve curve = AnimationCurve.Linear(0.0f, from, clip.length, to);
+        clip.SetCurve("", typeof(LineClearFX), "Scale.x", curve);
+        clip.SetCurve("", typeof(LineClearFX), "Scale.y", curve);
+        return clip;
     }
 
     /// <summary>
