@@ -11,7 +11,7 @@ public class FadingScrollbar : MonoBehaviour
     private float m_BaseAlpha;
 
 
-    private void OnEnable()
+    private void Awake()
     {
         // The handle's authored alpha is captured as the visible level to fade back to.
         m_BaseAlpha = Handle.color.a;

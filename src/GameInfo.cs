@@ -113,10 +113,14 @@ public class GameInfo : MonoBehaviour
     }
 
     /// <summary>
-    /// Going past the last unlocked puzzle unlocks it.
+    /// Going past the last unlocked puzzle unlocks it. Another puzzle starts with no hint used.
     /// </summary>
     public void SetCurrentPuzzleIndex(int index)
     {
+        if (index != m_CurrentPuzzleIndex)
+        {
+            SetActivatedHints(0);
+        }
         m_CurrentPuzzleIndex = index;
         if (index > Data.LastUnlockedPuzzleIndex)
         {

@@ -20,10 +20,11 @@ public class HintButton : BaseButton
 		// All moves are undone before the hint is applied to the board.
 		UndoButton.UndoAll();
 
-		HintPanel.Close();
-
-		// The counter rises before the puzzle manager applies the hint.
+		// The counter rises before the panel closes, which sets the button's interactable state
+		// from it, and before the puzzle manager applies the hint.
 		GameInfo.Instance.SetActivatedHints(GameInfo.Instance.GetActivatedHints() + 1);
+
+		HintPanel.Close();
 
 		PuzzleManager puzzleManager = GamePanel.GetPuzzleManager();
 

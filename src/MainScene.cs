@@ -302,20 +302,28 @@ public static class MainScene
         lineClearFX.RoundedRect.rectTransform.anchorMin = Vector2.zero;
         lineClearFX.RoundedRect.rectTransform.anchorMax = Vector2.one;
         AddAnimator(lineClearFX,
-            ScaleClip(new AnimationClip("Highlight", 0.3f, At(0.28f, "OnHighlightEnd")), 0.0f, 1.0f),
-            ScaleClip(new AnimationClip("Clear", 0.3f, At(0.28f, "OnAnimationEnd")), 1.0f, 0.0f),
-            ScaleClip(new AnimationClip("Undo", 0.3f, At(0.28f, "OnAnimationEnd")), 0.0f, 1.0f));
+            CurveClip(new AnimationClip("Highlight", 0.3f, At(0.28f, "OnHighlightEnd")), typeof(LineClearFX), "Scale", 0.0f, 1.0f),
+            CurveClip(new AnimationClip("Clear", 0.3f, At(0.28f, "OnAnimationEnd")), typeof(LineClearFX), "Scale", 1.0f, 0.0f),
+            CurveClip(new AnimationClip("Undo", 0.3f, At(0.28f, "OnAnimationEnd")), typeof(LineClearFX), "Scale", 0.0f, 1.0f));
         return fx.gameObject;
     }
 
     /// <summary>
-    /// A line-clear clip that takes the effect's Scale from one size to another.
+    /// A clip that takes a field of the animated component from one value to another; a Vector2
+    /// field's x and y both follow.
     /// </summary>
-    private static AnimationClip ScaleClip(AnimationClip clip, float from, float to)
+    private static AnimationClip CurveClip(AnimationClip clip, System.Type type, string field, float from, float to)
     {
         AnimationCurve curve = AnimationCurve.Linear(0.0f, from, clip.length, to);
-        clip.SetCurve("", typeof(LineClearFX), "Scale.x", curve);
-        clip.SetCurve("", typeof(LineClearFX), "Scale.y", curve);
+        if (type.GetField(field).FieldType == typeof(Vector2))
+        {
+            clip.SetCurve("", type, field + ".x", curve);
+            clip.SetCurve("", type, field + ".y", curve);
+        }
+        else
+        {
+            clip.SetCurve("", type, field, curve);
+        }
         return clip;
     }
 
@@ -467,7 +475,9 @@ public static class MainScene
         {
             icon.Rects[i] = NewRounded("MenuIconBar" + i, iconTransform, new Vector2(0.0f, 20.0f * (i - 1)), new Vector2(60.0f, 10.0f), SkinColor.None, Color.white);
         }
-        AddAnimator(icon, new AnimationClip("IngameToMenu", 0.3f), new AnimationClip("MenuToIngame", 0.3f));
+        AddAnimator(icon,
+            CurveClip(new AnimationClip("IngameToMenu", 0.3f), typeof(MenuIcon), "AnimationTime", 0.0f, 1.0f),
+            CurveClip(new AnimationClip("MenuToIngame", 0.3f), typeof(MenuIcon), "AnimationTime", 1.0f, 0.0f));
         menuButton.MenuIcon = icon;
         menuButton.LongShadow = NewLongShadow("MenuButtonShadow", menuButton.transform, (RectTransform)menuButton.transform, menuButton.GetComponent<RoundedCornersRect>(), ShadowType.Button);
         return menuButton;
@@ -614,8 +624,9 @@ public static class MainScene
         scroll.raycastTarget = true;
         RectTransform viewport = NewRect("SkinViewport", scroll.transform, Vector2.zero, new Vector2(620.0f, 880.0f));
         viewport.gameObject.AddComponent<RectMask2D>();
-        // Rows stack down from the content's centre; the content starts a little below the top.
-        RectTransform content = NewRect("SkinContent", viewport, new Vector2(0.0f, 360.0f), new Vector2(600.0f, 150.0f));
+        // Rows stack down from the content's top, which starts at the viewport's top.
+        RectTransform content = NewRect("SkinContent", viewport, new Vector2(0.0f, 440.0f), new Vector2(600.0f, 150.0f));
+        content.pivot = new Vector2(0.5f, 1.0f);
         NestedScrollRect scrollRect = scroll.gameObject.AddComponent<NestedScrollRect>();
         scrollRect.content = content;
         scrollRect.viewport = viewport;
@@ -642,6 +653,7 @@ public static class MainScene
         Image background = NewImage<Image>("SkinElement", s_Prefabs, Vector2.zero, size, new Color(0.2f, 0.2f, 0.25f));
         background.raycastTarget = true;
         RectTransform row = background.rectTransform;
+        row.anchorMin = row.anchorMax = row.pivot = new Vector2(0.5f, 1.0f);
         SkinElement element = row.gameObject.AddComponent<SkinElement>();
         element.Background = background;
         element.Mask = row.gameObject.AddComponent<RectMask2D>();
@@ -666,8 +678,8 @@ public static class MainScene
         element.ActiveIcon = NewImage<Image>("SkinActiveIcon", element.ActivePanel.transform, Vector2.zero, new Vector2(30.0f, 30.0f), Color.white);
         element.ActiveShadow = NewLongShadow("SkinActiveShadow", row, element.ActivePanel.rectTransform, element.ActivePanel, ShadowType.Button);
         element.Animator = AddAnimator(element,
-            new AnimationClip("SkinElementUnselect", 0.2f),
-            new AnimationClip("SkinElementSelect", 0.2f));
+            CurveClip(new AnimationClip("SkinElementUnselect", 0.2f), typeof(SkinElement), "Darkness", 1.0f, 1.0f),
+            CurveClip(new AnimationClip("SkinElementSelect", 0.2f), typeof(SkinElement), "Darkness", 1.0f, 0.0f));
         return row.gameObject;
     }
 

@@ -99,11 +99,11 @@ public class GameInfoRulesTests : GameTest
         Assert.Equal(2, Info.GetTimeAttackPuzzleCount());
         Info.SetMissionCounter(0);
 
-        float left = mission.GetRemainingTime();
-        Assert.True(left < mission.Duration);
+        Assert.True(mission.GetRemainingTime() < mission.Duration);
         Host.Tap("MenuButton");
+        float left = mission.GetRemainingTime();
         Host.RunSeconds(10f);
-        Assert.Equal(left, mission.GetRemainingTime(), 1);
+        Assert.Equal(left, mission.GetRemainingTime(), 3);
         Host.Tap("MenuButton");
         Host.RunSeconds(mission.Duration);
         Assert.Equal(MissionStatus.Failed, Info.GetMissionStatus());

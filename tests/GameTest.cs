@@ -39,13 +39,15 @@ public abstract class GameTest : IDisposable
 
     /// <summary>
     /// A generated puzzle is made on its own thread in real time, while the frames here run at once:
-    /// runs frames, a little apart, until the game has its puzzle.
+    /// runs frames, a little apart, until the game has its puzzle and shows its buttons or its
+    /// tutorial.
     /// </summary>
     protected static void WaitForPuzzle()
     {
-        PuzzleManager manager = CanvasManager.Instance.GamePanel.GetPuzzleManager();
+        GamePanel gamePanel = CanvasManager.Instance.GamePanel;
+        PuzzleManager manager = gamePanel.GetPuzzleManager();
         Stopwatch clock = Stopwatch.StartNew();
-        while (manager.GetPuzzleInfo() == null && clock.ElapsedMilliseconds < 20000)
+        while ((manager.GetPuzzleInfo() == null || !gamePanel.IsUIVisible() && !gamePanel.TutorialPanel.IsOpened()) && clock.ElapsedMilliseconds < 20000)
         {
             Thread.Sleep(10);
             Host.RunFrame();
