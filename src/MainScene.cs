@@ -384,7 +384,8 @@ public static class MainScene
         gamePanel.Board = BuildBoard(panel);
 
         gamePanel.PuzzleModeTokens = new Token[3];
-        Vector2[] tokenPositions = { new Vector2(0.0f, -460.0f), new Vector2(170.0f, -460.0f), new Vector2(250.0f, -460.0f) };
+        // The active token sits where the move hint starts from: tile (1, -1.5) of the zoomed-in board.
+        Vector2[] tokenPositions = { new Vector2(0.0f, -342.5f), new Vector2(170.0f, -342.5f), new Vector2(250.0f, -342.5f) };
         for (int i = 0; i < 3; ++i)
         {
             Image image = NewImage<Image>("Token" + i, panel, tokenPositions[i], new Vector2(100.0f, 100.0f), Color.clear);
