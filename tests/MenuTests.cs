@@ -166,13 +166,24 @@ public class MenuTests : GameTest
     [Fact]
     public void Skins_TappingASkinMakesItActiveAndRecolours()
     {
-        WithSecondSkin();
+        // Every skin unlocked: the list runs past its view, and the last one is scrolled to.
+        while (Info.GetNextSkinToUnlock() != null)
+        {
+            Info.GiveCredits(Info.GetNextSkinToUnlock().CreditsCost);
+            Info.UnlockNewSkin();
+        }
+        Launch();
+        CloseTutorial();
         TapAndWait("MenuButton");
         TapAndWait("SkinsButton");
-        Host.Tap("SkinElement#2");
+        int last = Info.Skins.Count - 1;
+        Vector2 list = Host.Centre(Host.Find("SkinScrollView"));
+        Host.Drag(list, list + new Vector2(0.0f, 2000.0f));
         Host.RunSeconds(1f);
-        Assert.Equal(1, Info.GetActiveSkinIndex());
-        Skin skin = Info.Skins[1];
+        Host.Tap("SkinElement#" + (last + 1));
+        Host.RunSeconds(1f);
+        Assert.Equal(last, Info.GetActiveSkinIndex());
+        Skin skin = Info.Skins[last];
         Assert.Equal(skin.GetColor(SkinColor.BackgroundTop), CanvasManager.Instance.BackgroundTransform.GetComponent<SkinnedImage>().color);
         RoundedCornersRect tile = TileAt(0, 0).RoundedRect;
         Assert.Equal(skin.GetColor(tile.SkinColor), tile.color);

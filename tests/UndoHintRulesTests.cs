@@ -167,4 +167,33 @@ public class UndoHintRulesTests : PuzzleFlowTest
         Assert.Equal(puzzle.Tokens[1].HorizontalRuneType, ActiveToken.GetRuneType(0));
         Assert.False(Board.IsShowingHint());
     }
+
+    [Fact]
+    public void HintButton_OffOnceEveryTokenHasItsHint_AnotherPuzzleStartsWithNoneUsed()
+    {
+        Open(6);
+        int tokens = Panel.GetPuzzleManager().GetPuzzleInfo().Tokens.Count;
+        Info.GiveCredits(20 * tokens);
+        for (int i = 0; i < tokens; i++)
+        {
+            Host.Tap("HintButton");
+            Host.RunSeconds(1f);
+            Host.Tap("HintCreditsButton");
+            Host.RunSeconds(1f);
+        }
+        Assert.Equal(tokens, Info.GetActivatedHints());
+
+        // Every token has had its hint: the button no longer opens the panel.
+        Host.Tap("HintButton");
+        Host.RunSeconds(1f);
+        Assert.False(CanvasManager.Instance.HintPanel.gameObject.activeInHierarchy);
+
+        // Another puzzle chosen in the menu starts with no hint used.
+        Host.Tap("MenuButton");
+        Host.RunSeconds(1f);
+        Host.Tap("PreviousPuzzleButton");
+        Host.RunSeconds(1f);
+        Assert.Equal(5, Info.GetCurrentPuzzleIndex());
+        Assert.Equal(0, Info.GetActivatedHints());
+    }
 }
