@@ -47,7 +47,7 @@ public class Skin
             case SkinColor.MenuEmphasized:      return ButtonContentColor;
             case SkinColor.ShadowTop:           return ShadowColorTop;
             case SkinColor.MultiplyShadow:      return ShadowColorBot;
-            case SkinColor.Hint:                return ButtonContentColor;
+            case SkinColor.Hint:                return ButtonColor;
             case SkinColor.LegalMove:           return LEGAL_MOVE_COLOR;
             case SkinColor.IllegalMove:         return ILLEGAL_MOVE_COLOR;
             case SkinColor.TilePrimary:         return TileColor1;

@@ -15,7 +15,7 @@ namespace UnityEngine
         public Object objectReferenceParameter;
     }
 
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Loop = 2 }
 
     public class AnimationClip : Object
     {
@@ -35,11 +35,6 @@ namespace UnityEngine
         public float length => m_Length;
         public WrapMode wrapMode { get; set; }
         public bool isLooping => wrapMode == WrapMode.Loop;
-        public AnimationEvent[] events
-        {
-            get => m_Events.ToArray();
-            set { m_Events.Clear(); if (value != null) foreach (var e in value) AddEvent(e); }
-        }
         public void AddEvent(AnimationEvent evt)
         {
             m_Events.Add(evt);
@@ -61,7 +56,6 @@ namespace UnityEngine
     {
         readonly AnimationClip[] m_Clips;
         public RuntimeAnimatorController(params AnimationClip[] clips) { m_Clips = clips ?? new AnimationClip[0]; }
-        public AnimationClip[] animationClips => (AnimationClip[])m_Clips.Clone();
         internal AnimationClip[] Clips => m_Clips;
     }
 
@@ -70,9 +64,6 @@ namespace UnityEngine
         internal string m_Name;
         internal float m_NormalizedTime, m_Length;
         public float normalizedTime => m_NormalizedTime;
-        public float length => m_Length;
-        public int shortNameHash => Animator.StringToHash(m_Name ?? "");
-        public bool IsName(string name) => m_Name != null && (name == m_Name || name == "Base Layer." + m_Name);
         public bool loop { get; internal set; }
     }
 
@@ -111,15 +102,12 @@ namespace UnityEngine
         }
 
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
-        public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
         public void Play(string stateName, int layer, float normalizedTime)
         {
             var clip = FindClip(c => c.name == stateName || "Base Layer." + c.name == stateName);
             if (clip == null) { Debug.LogWarning("Animator.Play: state '" + stateName + "' not found on " + name); return; }
             Request(clip, normalizedTime);
         }
-        public void Play(int stateNameHash) => Play(stateNameHash, -1, float.NegativeInfinity);
-        public void Play(int stateNameHash, int layer) => Play(stateNameHash, layer, float.NegativeInfinity);
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
             var clip = FindClip(c => StringToHash(c.name) == stateNameHash || StringToHash("Base Layer." + c.name) == stateNameHash);
@@ -162,13 +150,6 @@ namespace UnityEngine
         internal void OnDisableInternal() { m_Clip = null; m_PendingClip = null; m_Version++; }
 
         public void SetBool(string name, bool value) => m_Parameters[name] = value;
-        public bool GetBool(string name) => m_Parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public void SetFloat(string name, float value) => m_Parameters[name] = value;
-        public float GetFloat(string name) => m_Parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => m_Parameters[name] = value;
-        public int GetInteger(string name) => m_Parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
-        public void SetTrigger(string name) => m_Parameters[name] = true;
-        public void ResetTrigger(string name) => m_Parameters.Remove(name);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {

@@ -5,14 +5,13 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        int m_Samples, m_Channels = 1, m_Frequency = 44100;
+        int m_Samples, m_Frequency = 44100;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, m_Samples = Math.Max(0, lengthSamples), m_Channels = Math.Max(1, channels), m_Frequency = Math.Max(1, frequency) };
+            => new AudioClip { name = name, m_Samples = Math.Max(0, lengthSamples), m_Frequency = Math.Max(1, frequency) };
 
         public float length => (float)m_Samples / m_Frequency;
         public int samples => m_Samples;
-        public int channels => m_Channels;
         public int frequency => m_Frequency;
     }
 
@@ -26,7 +25,7 @@ namespace UnityEngine
     {
         [SerializeField] AudioClip m_Clip;
         [SerializeField] float m_Volume = 1f, m_Pitch = 1f;
-        [SerializeField] bool m_Loop, m_Mute, m_PlayOnAwake = true;
+        [SerializeField] bool m_Loop, m_PlayOnAwake = true;
         bool m_Playing, m_Paused;
         double m_Start;      // dsp time at which playback (re)started
         float m_StartPos;    // clip position (seconds) at m_Start
@@ -36,8 +35,6 @@ namespace UnityEngine
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         public float pitch { get => m_Pitch; set => m_Pitch = value; }
         public bool loop { get => m_Loop; set => m_Loop = value; }
-        public bool mute { get => m_Mute; set => m_Mute = value; }
-        public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
 
         float Length => m_Clip != null ? m_Clip.length : 0f;
 
@@ -95,19 +92,6 @@ namespace UnityEngine
         }
         public void SetScheduledStartTime(double time) { if (m_Playing) m_Start = time; }
         public void Stop() { m_Playing = false; m_Paused = false; m_Position = 0f; }
-        public void Pause()
-        {
-            if (!isPlaying) return;
-            m_Position = time;
-            m_Paused = true;
-        }
-        public void UnPause()
-        {
-            if (!m_Paused) return;
-            m_Paused = false;
-            m_StartPos = m_Position;
-            m_Start = AudioSettings.dspTime;
-        }
 
         void OnEnable() { if (m_PlayOnAwake && m_Clip != null) Play(); }
         void OnDisable() => Stop();

@@ -42,8 +42,6 @@ namespace UnityEngine
             Application.persistentDataPath = path;
         }
 
-        public static void SetSystemLanguage(SystemLanguage language) => Application.systemLanguage = language;
-
         static int Rank(RuntimeInitializeLoadType t) => t switch
         {
             RuntimeInitializeLoadType.SubsystemRegistration => 0,

@@ -26,17 +26,11 @@ namespace UnityEngine
             return new Vector2(p.x, p.y);
         }
 
-        public static Vector2 PointerPosition { get { return PointerInput.Position; } }
-
         /// <summary>Press at the object's centre, then one frame.</summary>
         public static void Press(string name) { Press(Need(name)); }
         public static void Press(GameObject go) { PointerInput.Down(Centre(go)); RunFrame(); }
         public static void Press(Vector2 screenPoint) { PointerInput.Down(screenPoint); RunFrame(); }
 
-        /// <summary>Move the pointer to the object's centre (no drag events on that last move) and release there over
-        /// whatever is under it, then one frame.</summary>
-        public static void Release(string name) { Release(Need(name)); }
-        public static void Release(GameObject go) { PointerInput.Up(Centre(go)); RunFrame(); }
         /// <summary>Release at the current pointer position, then one frame.</summary>
         public static void Release() { PointerInput.Up(PointerInput.Position); RunFrame(); }
 

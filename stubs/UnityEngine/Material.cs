@@ -38,33 +38,15 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public Color color { get => GetColor(s_Color); set => SetColor(s_Color, value); }
-        public Texture mainTexture { get => GetTexture(s_MainTex); set => SetTexture(s_MainTex, value); }
 
         T Get<T>(int id, T fallback) => m_Values.TryGetValue(id, out var v) && v is T t ? t : fallback;
-        public bool HasProperty(string name) => m_Values.ContainsKey(Shader.PropertyToID(name));
-        public bool HasProperty(int id) => m_Values.ContainsKey(id);
 
         public void SetColor(string name, Color value) => m_Values[Shader.PropertyToID(name)] = value;
         public void SetColor(int id, Color value) => m_Values[id] = value;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-        public Color GetColor(int id) => Get(id, Color.white);
-        public void SetFloat(string name, float value) => m_Values[Shader.PropertyToID(name)] = value;
         public void SetFloat(int id, float value) => m_Values[id] = value;
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-        public float GetFloat(int id) => Get(id, 0f);
-        public void SetInt(string name, int value) => SetFloat(name, value);
         public void SetInt(int id, int value) => SetFloat(id, value);
-        public int GetInt(string name) => (int)GetFloat(name);
-        public int GetInt(int id) => (int)GetFloat(id);
-        public void SetVector(string name, Vector4 value) => m_Values[Shader.PropertyToID(name)] = value;
         public void SetVector(int id, Vector4 value) => m_Values[id] = value;
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-        public Vector4 GetVector(int id) => Get(id, Vector4.zero);
         public void SetTexture(string name, Texture value) => m_Values[Shader.PropertyToID(name)] = value;
-        public void SetTexture(int id, Texture value) => m_Values[id] = value;
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-        public Texture GetTexture(int id) => Get<Texture>(id, null);
     }
 
     public class Texture : Object

@@ -15,7 +15,6 @@ namespace UnityEngine
         public string name { get => GetName(); set => SetName(value); }
         internal virtual string GetName() => m_Name;
         internal virtual void SetName(string value) => m_Name = value ?? "";
-        public int GetInstanceID() => m_InstanceId;
         public override string ToString() => IsNull(this) ? "null" : name + " (" + GetType().Name + ")";
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_Destroyed;
@@ -31,13 +30,8 @@ namespace UnityEngine
         public override int GetHashCode() => m_InstanceId;
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-            => (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => (T)Cloner.Clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Cloner.Clone(original, parent, false, position, rotation);
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t)
@@ -46,20 +40,12 @@ namespace UnityEngine
             World.s_PendingDestroy.Add((obj, Time.time + Math.Max(0f, t)));
         }
         public static void DestroyImmediate(Object obj) => World.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => World.DestroyNow(obj);
-        public static void DontDestroyOnLoad(Object target) { }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type)
         {
             foreach (var o in World.FindAll(type)) return o;
             return null;
-        }
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (var o in World.FindAll(typeof(T))) list.Add((T)o);
-            return list.ToArray();
         }
     }
 
@@ -87,7 +73,6 @@ namespace UnityEngine
         }
 
         public Transform transform => m_Components.Count > 0 ? (Transform)m_Components[0] : null;
-        public GameObject gameObject => this;
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy
         {
@@ -133,17 +118,6 @@ namespace UnityEngine
             foreach (var c in m_Components) if (!c.m_Destroyed && c is T tc) list.Add(tc);
             return list.ToArray();
         }
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -162,20 +136,6 @@ namespace UnityEngine
             foreach (var go in World.Tree(this, includeInactive)) list.AddRange(go.GetComponents<T>());
             return list.ToArray();
         }
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            for (var t = transform; t != null; t = t.m_Parent)
-            {
-                if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-                var c = t.m_GameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
-        }
-
-        public void SendMessage(string methodName) => World.SendMessage(this, methodName, null);
-        public void SendMessage(string methodName, object value) => World.SendMessage(this, methodName, value);
 
         // Root GameObjects (no parent), alive, in order (creation order unless reordered).
         internal static IEnumerable<GameObject> Roots()
@@ -198,17 +158,10 @@ namespace UnityEngine
         internal virtual bool IsEnabledSelf => true;
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-        public void GetComponents<T>(List<T> results) => m_GameObject.GetComponents(results);
-        public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive) => m_GameObject.GetComponentInParent<T>(includeInactive);
-        public void SendMessage(string methodName) => World.SendMessage(m_GameObject, methodName, null);
-        public void SendMessage(string methodName, object value) => World.SendMessage(m_GameObject, methodName, value);
     }
 
     public class Behaviour : Component
@@ -232,7 +185,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public static void print(object message) => Debug.Log(message);
     }
 
     // The scene: every live object, the messages, activation and destruction.

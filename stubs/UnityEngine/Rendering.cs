@@ -7,11 +7,11 @@ using UnityEngine.UI;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, RGB565 = 4 }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
+    public enum RenderTextureFormat { ARGB32 = 0 }
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4 }
+    public enum TextureWrapMode { Clamp = 1 }
 
     public interface ICanvasRaycastFilter { bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera); }
 
@@ -25,30 +25,11 @@ namespace UnityEngine
         [SerializeField] private RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
         [SerializeField] private Camera m_Camera;
         [SerializeField] private int m_SortingOrder;
-        [SerializeField] private bool m_OverrideSorting;
-        [SerializeField] private float m_PlaneDistance = 100f;
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
         public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-        public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
-        public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; } }
 
-        public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
-        public Canvas rootCanvas
-        {
-            get
-            {
-                Canvas root = this;
-                for (Transform t = transform.parent; t != null; t = t.parent)
-                {
-                    Canvas c = t.GetComponent<Canvas>();
-                    if (c != null) root = c;
-                }
-                return root;
-            }
-        }
-        public static void ForceUpdateCanvases() { }
     }
 
     /// <summary>Alpha multiplied into everything below; interactable and blocksRaycasts gate the UI below.</summary>
@@ -97,7 +78,6 @@ namespace UnityEngine
 
         public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
         public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
-        public float aspect { get { return pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; } }
 
         /// <summary>Copies the other camera's settings and its transform's position and rotation, as Unity does.</summary>
         public void CopyFrom(Camera other)
@@ -142,7 +122,6 @@ namespace UnityEngine
         private int m_Width, m_Height;
         internal Color[] pixels;
 
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
             m_Width = width; m_Height = height; this.depth = depth; this.format = format;
@@ -152,8 +131,6 @@ namespace UnityEngine
         public RenderTextureFormat format;
         public override int width { get { return m_Width; } set { } }
         public override int height { get { return m_Height; } set { } }
-        public bool Create() { return true; }
-        public void Release() { }
     }
 
     /// <summary>Pixels kept as colours, row 0 at the bottom as in Unity.</summary>
@@ -182,7 +159,6 @@ namespace UnityEngine
         public override int height { get { return m_Height; } set { } }
 
         public bool Resize(int width, int height) { Allocate(width, height); return true; }
-        public bool Reinitialize(int width, int height) { return Resize(width, height); }
 
         private Color Stored(Color c)
         {
@@ -215,28 +191,10 @@ namespace UnityEngine
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
 
-        public Color GetPixel(int x, int y)
-        {
-            if (m_Width == 0 || m_Height == 0) return new Color(0f, 0f, 0f, 0f);
-            x = Mathf.Clamp(x, 0, m_Width - 1); y = Mathf.Clamp(y, 0, m_Height - 1);
-            return m_Pixels[y * m_Width + x];
-        }
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
-            m_Pixels[y * m_Width + x] = Stored(color);
-        }
-        public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length < m_Pixels.Length) throw new ArgumentException("SetPixels: wrong number of pixels");
             for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = Stored(colors[i]);
-        }
-        public Color32[] GetPixels32()
-        {
-            Color32[] r = new Color32[m_Pixels.Length];
-            for (int i = 0; i < r.Length; i++) r[i] = m_Pixels[i];
-            return r;
         }
 
         /// <summary>An 8-bit RGBA PNG, top row first.</summary>
@@ -248,11 +206,6 @@ namespace UnityEngine
         private Sprite() { }
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
-        }
     }
 
     public static class RectTransformUtility

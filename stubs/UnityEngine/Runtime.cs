@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad => time;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
 
@@ -37,11 +36,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        Mouse0 = 323, Mouse1, Mouse2,
+        Escape = 27, Mouse0 = 323,
     }
 
     // Key and button events are queued by the host and seen during the next frame.
@@ -51,14 +46,8 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_QueuedDown = new HashSet<KeyCode>(), s_QueuedUp = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
 
-        public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
-        public static bool GetKey(KeyCode key) => s_Held.Contains(key) || s_Down.Contains(key);
         public static bool anyKeyDown => s_Down.Count > 0;
-        public static bool anyKey => s_Held.Count > 0 || s_Down.Count > 0;
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static Vector3 mousePosition { get; internal set; }
 
         // Hooks for the host (keys) and the pointer side (mouse button 0 on press/release).
@@ -89,11 +78,7 @@ namespace UnityEngine
 
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-        Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown,
-        Hungarian = 18,
+        English = 10, French = 14,
     }
 
     public static class Application
@@ -104,8 +89,6 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
         public static string persistentDataPath { get; internal set; } = "";
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
 
         public static void Quit() => Host.QuitRequested = true;
         public static void OpenURL(string url)
@@ -124,17 +107,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void Log(object message, Object context) => Console.WriteLine(message);
-        public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogError(object message) => Console.WriteLine("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + message); }
     }
 
     public class TextAsset : Object
@@ -144,7 +118,6 @@ namespace UnityEngine
         public TextAsset(string text) { m_Bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
         public string text => System.Text.Encoding.UTF8.GetString(m_Bytes);
-        public byte[] bytes => (byte[])m_Bytes.Clone();
         public override string ToString() => text;
     }
 
@@ -152,7 +125,6 @@ namespace UnityEngine
     public static class Resources
     {
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
             if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
@@ -172,12 +144,10 @@ namespace UnityEngine
     public class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
         public RuntimeInitializeOnLoadMethodAttribute() { loadType = RuntimeInitializeLoadType.AfterSceneLoad; }
-        public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { this.loadType = loadType; }
         public RuntimeInitializeLoadType loadType { get; }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
@@ -185,20 +155,13 @@ namespace UnityEngine
         public readonly float min, max;
         public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
     }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
 }
 
 namespace UnityEngine.Serialization
 {
+    // Only the namespace is used by the game (a using directive).
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class FormerlySerializedAsAttribute : Attribute
-    {
-        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
-        public string oldName { get; }
-    }
+    public class FormerlySerializedAsAttribute : Attribute { }
 }
 
 namespace UnityEngine.SceneManagement
@@ -211,7 +174,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     // Listeners added at run time are not serialized, so clones start without them (as in Unity).
     [Serializable]
@@ -221,9 +183,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         readonly List<UnityAction> m_Calls = new List<UnityAction>();
-        public void AddListener(UnityAction call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
-        public void RemoveAllListeners() => m_Calls.Clear();
         public void Invoke() { foreach (var c in m_Calls.ToArray()) c(); }
     }
 
@@ -232,18 +191,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
-        public void RemoveAllListeners() => m_Calls.Clear();
         public void Invoke(T0 arg0) { foreach (var c in m_Calls.ToArray()) c(arg0); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        readonly List<UnityAction<T0, T1>> m_Calls = new List<UnityAction<T0, T1>>();
-        public void AddListener(UnityAction<T0, T1> call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => m_Calls.Remove(call);
-        public void RemoveAllListeners() => m_Calls.Clear();
-        public void Invoke(T0 arg0, T1 arg1) { foreach (var c in m_Calls.ToArray()) c(arg0, arg1); }
     }
 }

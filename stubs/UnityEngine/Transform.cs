@@ -15,12 +15,10 @@ namespace UnityEngine
         internal Transform() { }
 
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
-        public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
 
         public virtual Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
-        public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
         public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
 
@@ -51,10 +49,7 @@ namespace UnityEngine
             if (m_Parent != null) p = m_Parent.InverseTransformPoint(p);
             return Div(Quaternion.Inverse(m_LocalRotation) * (p - localPosition), m_LocalScale);
         }
-        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -131,11 +126,6 @@ namespace UnityEngine
         internal RectTransform() { }
 
         public Vector2 anchoredPosition { get => m_AnchoredPosition; set => m_AnchoredPosition = value; }
-        public Vector3 anchoredPosition3D
-        {
-            get => new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z);
-            set { m_AnchoredPosition = value; m_LocalPosition.z = value.z; }
-        }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
         public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
         public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
@@ -168,27 +158,6 @@ namespace UnityEngine
             {
                 var size = Vector2.Scale(ParentSize, m_AnchorMax - m_AnchorMin) + m_SizeDelta;
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
-            }
-        }
-
-        public Vector2 offsetMin
-        {
-            get => m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot);
-            set
-            {
-                var d = value - offsetMin;
-                m_SizeDelta -= d;
-                m_AnchoredPosition += Vector2.Scale(d, Vector2.one - m_Pivot);
-            }
-        }
-        public Vector2 offsetMax
-        {
-            get => m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot);
-            set
-            {
-                var d = value - offsetMax;
-                m_SizeDelta += d;
-                m_AnchoredPosition += Vector2.Scale(d, m_Pivot);
             }
         }
 

@@ -14,7 +14,6 @@ namespace UnityEngine.UI
         protected bool isPointerDown;
         protected bool isPointerInside;
 
-        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 
         /// <summary>Interactable itself and in every CanvasGroup above (up to one that ignores its parents).</summary>
@@ -49,17 +48,14 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
-        public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
         /// <summary>The checkmark: shown while on, hidden (alpha 0) while off.</summary>
         public Graphic graphic;
         public ToggleEvent onValueChanged = new ToggleEvent();
         [SerializeField] private bool m_IsOn;
 
         public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
-        public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
 
         private void Set(bool value, bool notify)
         {
@@ -91,13 +87,9 @@ namespace UnityEngine.UI
         public class OptionData
         {
             [SerializeField] private string m_Text;
-            [SerializeField] private Sprite m_Image;
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
             public string text { get { return m_Text; } set { m_Text = value; } }
-            public Sprite image { get { return m_Image; } set { m_Image = value; } }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
@@ -109,7 +101,6 @@ namespace UnityEngine.UI
         public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
         public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
         public int value { get { return m_Value; } set { Set(value, true); } }
-        public void SetValueWithoutNotify(int input) { Set(input, false); }
 
         private void Set(int v, bool notify)
         {
@@ -125,14 +116,6 @@ namespace UnityEngine.UI
             m_CaptionText.text = m_Options.Count > 0 && m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "";
         }
 
-        public void AddOptions(List<OptionData> list) { m_Options.AddRange(list); RefreshShownValue(); }
-        public void AddOptions(List<string> list)
-        {
-            foreach (string s in list) m_Options.Add(new OptionData(s));
-            RefreshShownValue();
-        }
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
-
         protected override void Start() { base.Start(); RefreshShownValue(); }
 
         public virtual void OnPointerClick(PointerEventData eventData) { }
@@ -144,7 +127,7 @@ namespace UnityEngine.UI
     /// </summary>
     public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
+        public enum MovementType { Unrestricted, Elastic }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         [SerializeField] private RectTransform m_Content;
@@ -166,11 +149,7 @@ namespace UnityEngine.UI
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
-        public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
-        public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-        public void StopMovement() { m_Velocity = Vector2.zero; }
 
         protected RectTransform viewRect { get { return m_Viewport != null ? m_Viewport : transform as RectTransform; } }
 

@@ -20,21 +20,12 @@ namespace UnityEngine.UI
         internal readonly List<int> indices = new List<int>();
 
         public int currentVertCount { get { return verts.Count; } }
-        public int currentIndexCount { get { return indices.Count; } }
         public void Clear() { verts.Clear(); indices.Clear(); }
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
         {
             verts.Add(new UIVertex { position = position, color = color, uv0 = uv0 });
         }
-        public void AddVert(UIVertex v) { verts.Add(v); }
         public void AddTriangle(int idx0, int idx1, int idx2) { indices.Add(idx0); indices.Add(idx1); indices.Add(idx2); }
-        public void AddUIVertexQuad(UIVertex[] quad)
-        {
-            int start = verts.Count;
-            for (int i = 0; i < 4; i++) verts.Add(quad[i]);
-            AddTriangle(start, start + 1, start + 2);
-            AddTriangle(start + 2, start + 3, start);
-        }
     }
 
     /// <summary>
@@ -58,7 +49,6 @@ namespace UnityEngine.UI
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         /// <summary>UI objects have a RectTransform (added on first use when the object was made with a plain Transform).</summary>
         public RectTransform rectTransform { get { return UIRender.Rect(this); } }
-        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 
         public static Material defaultGraphicMaterial
         {
@@ -92,7 +82,6 @@ namespace UnityEngine.UI
         public virtual void SetAllDirty() { SetVerticesDirty(); SetMaterialDirty(); }
         public virtual void SetVerticesDirty() { verticesDirty = true; }
         public virtual void SetMaterialDirty() { materialDirty = true; }
-        public virtual void SetLayoutDirty() { }
 
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { fadeAlpha = Mathf.Clamp01(alpha); }
 
@@ -148,62 +137,27 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] private bool m_Maskable = true;
-        public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-        public enum OriginHorizontal { Left, Right }
         public enum OriginVertical { Bottom, Top }
 
-        [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private Type m_Type = Type.Simple;
-        [SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
-        [SerializeField] private float m_FillAmount = 1f;
         [SerializeField] private int m_FillOrigin;
-        [SerializeField] private bool m_PreserveAspect;
 
-        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; SetAllDirty(); } }
-        public Type type { get { return m_Type; } set { m_Type = value; SetVerticesDirty(); } }
-        public FillMethod fillMethod { get { return m_FillMethod; } set { m_FillMethod = value; SetVerticesDirty(); } }
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
         public int fillOrigin { get { return m_FillOrigin; } set { m_FillOrigin = value; SetVerticesDirty(); } }
-        public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; SetVerticesDirty(); } }
 
-        public override Texture mainTexture
-        {
-            get { return m_Sprite != null && m_Sprite.texture != null ? (Texture)m_Sprite.texture : s_WhiteTexture; }
-        }
-
-        /// <summary>A quad of the rect; a horizontal or vertical fill cuts it from its origin by fillAmount.</summary>
+        /// <summary>A quad of the rect in the image's colour.</summary>
         protected override void OnPopulateMesh(VertexHelper vh)
         {
             vh.Clear();
             if (rectTransform == null) return;
             Rect r = rectTransform.rect;
-            float x0 = r.xMin, x1 = r.xMax, y0 = r.yMin, y1 = r.yMax;
-            if (m_Type == Type.Filled)
-            {
-                if (m_FillAmount <= 0f) return;
-                if (m_FillMethod == FillMethod.Horizontal)
-                {
-                    if (m_FillOrigin == (int)OriginHorizontal.Right) x0 = x1 - (x1 - x0) * m_FillAmount;
-                    else x1 = x0 + (x1 - x0) * m_FillAmount;
-                }
-                else if (m_FillMethod == FillMethod.Vertical)
-                {
-                    if (m_FillOrigin == (int)OriginVertical.Top) y0 = y1 - (y1 - y0) * m_FillAmount;
-                    else y1 = y0 + (y1 - y0) * m_FillAmount;
-                }
-            }
             Color32 c = color;
-            vh.AddVert(new Vector3(x0, y0), c, new Vector2(0f, 0f));
-            vh.AddVert(new Vector3(x0, y1), c, new Vector2(0f, 1f));
-            vh.AddVert(new Vector3(x1, y1), c, new Vector2(1f, 1f));
-            vh.AddVert(new Vector3(x1, y0), c, new Vector2(1f, 0f));
+            vh.AddVert(new Vector3(r.xMin, r.yMin), c, new Vector2(0f, 0f));
+            vh.AddVert(new Vector3(r.xMin, r.yMax), c, new Vector2(0f, 1f));
+            vh.AddVert(new Vector3(r.xMax, r.yMax), c, new Vector2(1f, 1f));
+            vh.AddVert(new Vector3(r.xMax, r.yMin), c, new Vector2(1f, 0f));
             vh.AddTriangle(0, 1, 2);
             vh.AddTriangle(2, 3, 0);
         }
@@ -213,7 +167,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] private int m_FontSize = 14;
 
         public virtual string text
         {
@@ -226,7 +179,6 @@ namespace UnityEngine.UI
                 SetVerticesDirty();
             }
         }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; SetVerticesDirty(); } }
 
         protected override void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
     }
@@ -248,6 +200,5 @@ namespace UnityEngine.UI
     public static class LayoutRebuilder
     {
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
 }
