@@ -828,16 +828,11 @@ public static class MainScene
 
     private static RatePanel BuildRatePanel(RectTransform canvas)
     {
-        Image panel = NewImage<Image>("RatePanel", canvas, Vector2.zero, SCREEN, new Color(0.0f, 0.0f, 0.0f, 0.8f), false);
-        panel.raycastTarget = true;
-        RatePanel ratePanel = panel.gameObject.AddComponent<RatePanel>();
-        // RatePanel.Close plays the close clip under the credits panel's name.
-        ratePanel.Animator = AddAnimator(ratePanel,
-            new AnimationClip("RatePanelOpen", 0.3f),
-            new AnimationClip("CreditsPanelClose", 0.3f, At(0.28f, "OnAnimationEnd")));
-        NewText<LocalizedText>("RateText", panel.transform, new Vector2(0.0f, 150.0f), LINE, "%RateMessage");
-        NewButton<RateButton>("RateButton", panel.transform, new Vector2(-150.0f, -50.0f), WIDE_BUTTON, "%Rate").RatePanel = ratePanel;
-        NewButton<DontRateButton>("DontRateButton", panel.transform, new Vector2(150.0f, -50.0f), WIDE_BUTTON, "%DontRate").RatePanel = ratePanel;
+        RatePanel ratePanel = NewOverlayPanel<RatePanel>("RatePanel", canvas, 0.8f);
+        ratePanel.Animator = ratePanel.GetComponent<Animator>();
+        NewText<LocalizedText>("RateText", ratePanel.transform, new Vector2(0.0f, 150.0f), LINE, "%RateMessage");
+        NewButton<RateButton>("RateButton", ratePanel.transform, new Vector2(-150.0f, -50.0f), WIDE_BUTTON, "%Rate").RatePanel = ratePanel;
+        NewButton<DontRateButton>("DontRateButton", ratePanel.transform, new Vector2(150.0f, -50.0f), WIDE_BUTTON, "%DontRate").RatePanel = ratePanel;
         return ratePanel;
     }
 
@@ -848,31 +843,37 @@ public static class MainScene
     private static CreditsPanel BuildCreditsPanel(RectTransform canvas)
     {
         // Any press on it closes it.
-        Image panel = NewImage<Image>("CreditsPanel", canvas, Vector2.zero, SCREEN, new Color(0.0f, 0.0f, 0.0f, 0.9f), false);
-        panel.raycastTarget = true;
-        CreditsPanel creditsPanel = panel.gameObject.AddComponent<CreditsPanel>();
-        creditsPanel.Animator = AddAnimator(creditsPanel,
-            new AnimationClip("CreditsPanelOpen", 0.3f),
-            new AnimationClip("CreditsPanelClose", 0.3f, At(0.28f, "OnAnimationEnd")));
-        NewText<LocalizedText>("CreditsText", panel.transform, new Vector2(0.0f, 100.0f), new Vector2(600.0f, 400.0f), "%CreditsText");
+        CreditsPanel creditsPanel = NewOverlayPanel<CreditsPanel>("CreditsPanel", canvas, 0.9f);
+        creditsPanel.Animator = creditsPanel.GetComponent<Animator>();
+        NewText<LocalizedText>("CreditsText", creditsPanel.transform, new Vector2(0.0f, 100.0f), new Vector2(600.0f, 400.0f), "%CreditsText");
         return creditsPanel;
     }
 
     private static NoAdsPanel BuildNoAdsPanel(RectTransform canvas, IAPManager iapManager)
     {
-        Image panel = NewImage<Image>("NoAdsPanel", canvas, Vector2.zero, SCREEN, new Color(0.0f, 0.0f, 0.0f, 0.8f), false);
-        panel.raycastTarget = true;
-        NoAdsPanel noAdsPanel = panel.gameObject.AddComponent<NoAdsPanel>();
-        // NoAdsPanel.Close plays the close clip under the credits panel's name.
-        noAdsPanel.Animator = AddAnimator(noAdsPanel,
-            new AnimationClip("NoAdsPanelOpen", 0.3f),
-            new AnimationClip("CreditsPanelClose", 0.3f, At(0.28f, "OnAnimationEnd")));
-        NewText<LocalizedText>("NoAdsText", panel.transform, new Vector2(0.0f, 150.0f), LINE, "%NoAdsMessage");
-        ConfirmNoAdsButton confirm = NewButton<ConfirmNoAdsButton>("ConfirmNoAdsButton", panel.transform, new Vector2(-150.0f, -50.0f), WIDE_BUTTON, "%Confirm");
+        NoAdsPanel noAdsPanel = NewOverlayPanel<NoAdsPanel>("NoAdsPanel", canvas, 0.8f);
+        noAdsPanel.Animator = noAdsPanel.GetComponent<Animator>();
+        NewText<LocalizedText>("NoAdsText", noAdsPanel.transform, new Vector2(0.0f, 150.0f), LINE, "%NoAdsMessage");
+        ConfirmNoAdsButton confirm = NewButton<ConfirmNoAdsButton>("ConfirmNoAdsButton", noAdsPanel.transform, new Vector2(-150.0f, -50.0f), WIDE_BUTTON, "%Confirm");
         confirm.IAPManager = iapManager;
         confirm.NoAdsPanel = noAdsPanel;
-        NewButton<CancelNoAdsButton>("CancelNoAdsButton", panel.transform, new Vector2(150.0f, -50.0f), WIDE_BUTTON, "%Cancel").NoAdsPanel = noAdsPanel;
+        NewButton<CancelNoAdsButton>("CancelNoAdsButton", noAdsPanel.transform, new Vector2(150.0f, -50.0f), WIDE_BUTTON, "%Cancel").NoAdsPanel = noAdsPanel;
         return noAdsPanel;
+    }
+
+    /// <summary>
+    /// A hidden, dimmed full-screen panel that takes the pointer, with its open clip and the close
+    /// clip that the credits, remove-ads and rate panels all play under the credits panel's name.
+    /// </summary>
+    private static T NewOverlayPanel<T>(string name, RectTransform canvas, float alpha) where T : MonoBehaviour
+    {
+        Image panel = NewImage<Image>(name, canvas, Vector2.zero, SCREEN, new Color(0.0f, 0.0f, 0.0f, alpha), false);
+        panel.raycastTarget = true;
+        T component = panel.gameObject.AddComponent<T>();
+        AddAnimator(component,
+            new AnimationClip(name + "Open", 0.3f),
+            new AnimationClip("CreditsPanelClose", 0.3f, At(0.28f, "OnAnimationEnd")));
+        return component;
     }
 
     private static StartupSequencePanel BuildStartupSequencePanel(RectTransform canvas, GamePanel gamePanel)

@@ -44,10 +44,9 @@ public abstract class GameTest : IDisposable
     /// </summary>
     protected static void WaitForPuzzle()
     {
-        GamePanel gamePanel = CanvasManager.Instance.GamePanel;
-        PuzzleManager manager = gamePanel.GetPuzzleManager();
+        PuzzleManager manager = Panel.GetPuzzleManager();
         Stopwatch clock = Stopwatch.StartNew();
-        while ((manager.GetPuzzleInfo() == null || !gamePanel.IsUIVisible() && !gamePanel.TutorialPanel.IsOpened()) && clock.ElapsedMilliseconds < 20000)
+        while ((manager.GetPuzzleInfo() == null || !Panel.IsUIVisible() && !Panel.TutorialPanel.IsOpened()) && clock.ElapsedMilliseconds < 20000)
         {
             Thread.Sleep(10);
             Host.RunFrame();
@@ -64,7 +63,9 @@ public abstract class GameTest : IDisposable
 
     protected static GameInfo Info { get { return GameInfo.Instance; } }
 
-    protected static Board Board { get { return CanvasManager.Instance.GamePanel.Board; } }
+    protected static GamePanel Panel { get { return CanvasManager.Instance.GamePanel; } }
+
+    protected static Board Board { get { return Panel.Board; } }
 
     protected static Tile TileAt(int x, int y)
     {
@@ -133,7 +134,7 @@ public abstract class GameTest : IDisposable
     /// </summary>
     protected static void CloseTutorial()
     {
-        for (int i = 0; i < 10 && CanvasManager.Instance.GamePanel.TutorialPanel.IsOpened(); i++)
+        for (int i = 0; i < 10 && Panel.TutorialPanel.IsOpened(); i++)
         {
             Host.Tap("TutorialPanel");
             Host.RunSeconds(1f);

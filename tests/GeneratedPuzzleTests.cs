@@ -10,7 +10,7 @@ public class GeneratedPuzzleTests : GameTest
     {
         WaitForPuzzle();
         Host.RunSeconds(4f);
-        return CanvasManager.Instance.GamePanel.GetPuzzleManager().GetPuzzleInfo();
+        return Panel.GetPuzzleManager().GetPuzzleInfo();
     }
 
     static void AssertBoardAndTokenShow(PuzzleInfo puzzle)
@@ -27,7 +27,7 @@ public class GeneratedPuzzleTests : GameTest
         RestartAt(index);
         PuzzleInfo played = WaitForBuiltPuzzle();
         Assert.NotNull(played);
-        Assert.Equal((index + 1).ToString(), CanvasManager.Instance.GamePanel.PuzzleNumberText.text);
+        Assert.Equal((index + 1).ToString(), Panel.PuzzleNumberText.text);
 
         // The board holds the index's generated puzzle, one with a solution that plays out.
         PuzzleInfo expected = PuzzleRulesTests.GenerateAsync(Info.RandomPuzzleSettings, index);

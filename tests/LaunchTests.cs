@@ -15,8 +15,8 @@ public class LaunchTests : GameTest
 
         // The game panel shows the puzzle's number and its board, runes and tokens, and input is
         // unlocked once the first tutorial text is out of the way.
-        Assert.True(CanvasManager.Instance.GamePanel.gameObject.activeInHierarchy);
-        Assert.Equal("1", CanvasManager.Instance.GamePanel.PuzzleNumberText.text);
+        Assert.True(Panel.gameObject.activeInHierarchy);
+        Assert.Equal("1", Panel.PuzzleNumberText.text);
         PuzzleInfo puzzle = Info.TrainingPuzzles[0];
         AssertBoardShows(puzzle);
         Assert.Equal(puzzle.Tokens[0].HorizontalRuneType, ActiveToken.GetRuneType(0));

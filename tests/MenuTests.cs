@@ -207,7 +207,7 @@ public class MenuTests : GameTest
         Assert.Equal(credits - Info.Skins[1].CreditsCost, Info.GetNumCredits());
         Assert.NotEmpty(GooglePlayManager.Instance.UnlockedAchievements);
         Assert.False(Host.FindAny("SkinUnlockPanel").activeSelf);
-        Assert.Equal("2", CanvasManager.Instance.GamePanel.PuzzleNumberText.text);
+        Assert.Equal("2", Panel.PuzzleNumberText.text);
         AssertBoardShows(Info.TrainingPuzzles[1]);
     }
 }

@@ -4,17 +4,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Helpers shared by PuzzleFlowTests and UndoHintRulesTests.
-/// </summary>
-public abstract class PuzzleFlowTest : GameTest
-{
-    protected static GamePanel Panel { get { return CanvasManager.Instance.GamePanel; } }
-}
-
-/// <summary>
 /// Jobs 7 (undo, stuck), 8 (finish a puzzle), 10 (hints) and 11 (tutorials), through the host's input.
 /// </summary>
-public class PuzzleFlowTests : PuzzleFlowTest
+public class PuzzleFlowTests : GameTest
 {
     [Fact]
     public void Undo_TakesBackAClearingDropAndIsHighlightedWhenStuck()

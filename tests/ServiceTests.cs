@@ -11,8 +11,6 @@ using Xunit;
 /// </summary>
 public class ServiceTests : GameTest
 {
-    internal static GamePanel Game { get { return CanvasManager.Instance.GamePanel; } }
-
     internal static EndGamePanel End { get { return CanvasManager.Instance.EndGamePanel; } }
 
     internal static void RunUntil(Func<bool> done, float seconds = 20f)
@@ -27,7 +25,7 @@ public class ServiceTests : GameTest
     {
         Host.RunSeconds(5f);
         WaitForPuzzle();
-        RunUntil(() => Game.GetPuzzleManager().GetPuzzleInfo() != null && Board.IsReady());
+        RunUntil(() => Panel.GetPuzzleManager().GetPuzzleInfo() != null && Board.IsReady());
         CloseTutorial();
         RunUntil(() => !Board.IsInputLocked());
     }
@@ -35,7 +33,7 @@ public class ServiceTests : GameTest
     /// <summary>Plays the given moves of the puzzle's first solution with taps and drags.</summary>
     internal static void Play(int from, int count)
     {
-        var moves = Game.GetPuzzleManager().GetPuzzleInfo().Solutions[0].Moves;
+        var moves = Panel.GetPuzzleManager().GetPuzzleInfo().Solutions[0].Moves;
         foreach (PuzzleSolution.Move move in moves.Skip(from).Take(count))
         {
             if (move.Rotate != ActiveToken.IsRotated())
@@ -95,11 +93,11 @@ public class ServiceTests : GameTest
         ToggleMenu();
         Assert.Contains("Mission: drop 10 tokens (0/10)", Host.VisibleTexts());
         ToggleMenu();
-        Assert.Equal("Drop 10 tokens: 0/10", Game.MissionInfoText.text);
+        Assert.Equal("Drop 10 tokens: 0/10", Panel.MissionInfoText.text);
 
         // A drop counts and its undo takes the count back.
         Play(0, 1);
-        Assert.Equal("Drop 10 tokens: 1/10", Game.MissionInfoText.text);
+        Assert.Equal("Drop 10 tokens: 1/10", Panel.MissionInfoText.text);
         Host.Tap("UndoButton");
         Host.RunSeconds(1f);
         Assert.Equal(0, Info.GetMissionCounter());
@@ -113,7 +111,7 @@ public class ServiceTests : GameTest
         TapNext();
         RunUntil(() => !End.gameObject.activeSelf);
         Host.RunSeconds(5f);
-        Assert.Equal("Turn tokens 5 times: 0/5", Game.MissionInfoText.text);
+        Assert.Equal("Turn tokens 5 times: 0/5", Panel.MissionInfoText.text);
     }
 
     [Fact]
@@ -121,19 +119,19 @@ public class ServiceTests : GameTest
     {
         LaunchWith("\"LastUnlockedPuzzleIndex\":" + Info.TrainingPuzzles.Count + ",\"CurrentMissionIndex\":8");
         WaitForBoard();
-        Assert.Equal("Solve 2 puzzles in 3:00", Game.MissionInfoText.text);
-        Assert.True(Game.TimerText.enabled);
-        Assert.Equal("1/2", Game.ProgressionText.text);
+        Assert.Equal("Solve 2 puzzles in 3:00", Panel.MissionInfoText.text);
+        Assert.True(Panel.TimerText.enabled);
+        Assert.Equal("1/2", Panel.ProgressionText.text);
 
         Solve();
         TapNext();
         WaitForBoard();
-        Assert.Equal("2/2", Game.ProgressionText.text);
-        Assert.StartsWith("2:", Game.TimerText.text);
+        Assert.Equal("2/2", Panel.ProgressionText.text);
+        Assert.StartsWith("2:", Panel.TimerText.text);
 
         Host.RunSeconds(180f);
         Assert.Equal(MissionStatus.Failed, Info.GetMissionStatus());
-        Assert.False(Game.TimerText.enabled);
+        Assert.False(Panel.TimerText.enabled);
         ToggleMenu();
         Assert.Contains(Host.VisibleTexts(), t => t.StartsWith("Mission failed"));
     }
@@ -226,7 +224,7 @@ public class ServiceTests : GameTest
         TapNext();
         RunUntil(() => UnityEngine.Advertisements.Advertisement.ShownCount == 1);
         WaitForBoard();
-        Assert.Equal("2", Game.PuzzleNumberText.text);
+        Assert.Equal("2", Panel.PuzzleNumberText.text);
 
         // The store answers not paid: ads stay on.
         ToggleMenu();
@@ -301,6 +299,6 @@ public class ServiceTests : GameTest
         Assert.False(MusicManager.Instance.GetComponent<AudioSource>().isPlaying);
         Assert.Equal(1, Info.GetMissionCounter());
         Assert.Equal(1, Info.GetActivatedHints());
-        Assert.Equal("Drop 10 tokens: 1/10", Game.MissionInfoText.text);
+        Assert.Equal("Drop 10 tokens: 1/10", Panel.MissionInfoText.text);
     }
 }

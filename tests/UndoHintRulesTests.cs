@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>
 /// The rules under jobs 7 and 10: what UndoState gives back, and how PuzzleManager picks its hint.
 /// </summary>
-public class UndoHintRulesTests : PuzzleFlowTest
+public class UndoHintRulesTests : GameTest
 {
     static HintFX CurrentHint { get { return Object.FindObjectOfType<HintFX>(); } }
 

@@ -146,21 +146,6 @@ namespace UnityEngine.UI
         [SerializeField] private int m_FillOrigin;
 
         public int fillOrigin { get { return m_FillOrigin; } set { m_FillOrigin = value; SetVerticesDirty(); } }
-
-        /// <summary>A quad of the rect in the image's colour.</summary>
-        protected override void OnPopulateMesh(VertexHelper vh)
-        {
-            vh.Clear();
-            if (rectTransform == null) return;
-            Rect r = rectTransform.rect;
-            Color32 c = color;
-            vh.AddVert(new Vector3(r.xMin, r.yMin), c, new Vector2(0f, 0f));
-            vh.AddVert(new Vector3(r.xMin, r.yMax), c, new Vector2(0f, 1f));
-            vh.AddVert(new Vector3(r.xMax, r.yMax), c, new Vector2(1f, 1f));
-            vh.AddVert(new Vector3(r.xMax, r.yMin), c, new Vector2(1f, 0f));
-            vh.AddTriangle(0, 1, 2);
-            vh.AddTriangle(2, 3, 0);
-        }
     }
 
     /// <summary>Holds a string; draws nothing (no fonts here), but still takes raycasts over its rect.</summary>
