@@ -422,13 +422,18 @@ public static class MainScene
         tutorialPanel.TutorialText = NewText<LocalizedText>("TutorialText", tutorial.transform, new Vector2(0.0f, -280.0f), new Vector2(660.0f, 160.0f), "");
         tutorialPanel.TutorialTap = NewRounded("TutorialTap", tutorial.transform, new Vector2(0.0f, -390.0f), new Vector2(40.0f, 40.0f), SkinColor.ButtonContent, Color.white);
         tutorialPanel.TutorialTap.GlobalRoundedness = 1.0f;
+        tutorialPanel.TutorialTap.gameObject.SetActive(false);
         // Open leaves the text transparent for its clip to fade in; a switch fades it out and in.
+        // The tap mark, and with it the panel's input, is there only once a text is fully shown.
         AnimationClip open = new AnimationClip("TutorialPanelOpen", 0.3f);
         open.SetCurve("TutorialText", typeof(Text), "m_Color.a", AnimationCurve.Linear(0.0f, 0.0f, 0.3f, 1.0f));
+        open.SetCurve("TutorialTap", typeof(GameObject), "m_IsActive", ShownFrom(0.3f));
         AnimationClip switchText = new AnimationClip("TutorialPanelSwitch", 0.4f, At(0.2f, "OnSwitchText"));
         switchText.SetCurve("TutorialText", typeof(Text), "m_Color.a", new AnimationCurve(new Keyframe(0.0f, 1.0f), new Keyframe(0.2f, 0.0f), new Keyframe(0.4f, 1.0f)));
-        tutorialPanel.Animator = AddAnimator(tutorialPanel, open, switchText,
-            new AnimationClip("TutorialPanelClose", 0.3f, At(0.28f, "OnAnimationEnd")));
+        switchText.SetCurve("TutorialTap", typeof(GameObject), "m_IsActive", ShownFrom(0.4f));
+        AnimationClip close = new AnimationClip("TutorialPanelClose", 0.3f, At(0.28f, "OnAnimationEnd"));
+        close.SetCurve("TutorialTap", typeof(GameObject), "m_IsActive", new AnimationCurve(new Keyframe(0.0f, 0.0f)));
+        tutorialPanel.Animator = AddAnimator(tutorialPanel, open, switchText, close);
         gamePanel.TutorialPanel = tutorialPanel;
 
         RectTransform special = NewRect("SpecialTutorialPanel", panel, new Vector2(0.0f, -300.0f), new Vector2(720.0f, 200.0f), false);
@@ -780,7 +785,16 @@ public static class MainScene
         RewardPanel reward = image.gameObject.AddComponent<RewardPanel>();
         reward.DescriptionText = NewText<LocalizedText>(name + "Text", image.transform, new Vector2(-80.0f, 0.0f), new Vector2(320.0f, 80.0f), description);
         reward.RewardValue = NewText<Text>(name + "Value", image.transform, new Vector2(170.0f, 0.0f), new Vector2(140.0f, 80.0f), "");
-        reward.Animator = AddAnimator(reward, new AnimationClip("RewardPanelOpen", 0.3f), new AnimationClip("RewardPanelClose", 0.3f));
+        // Hidden until its turn: the first (default) clip keeps it hidden, open shows it, close hides it.
+        CanvasGroup group = image.gameObject.AddComponent<CanvasGroup>();
+        group.alpha = 0.0f;
+        AnimationClip hidden = new AnimationClip("RewardPanelHidden", 0.0f);
+        hidden.SetCurve("", typeof(CanvasGroup), "alpha", new AnimationCurve(new Keyframe(0.0f, 0.0f)));
+        AnimationClip open = new AnimationClip("RewardPanelOpen", 0.3f);
+        open.SetCurve("", typeof(CanvasGroup), "alpha", AnimationCurve.Linear(0.0f, 0.0f, 0.3f, 1.0f));
+        AnimationClip close = new AnimationClip("RewardPanelClose", 0.3f);
+        close.SetCurve("", typeof(CanvasGroup), "alpha", AnimationCurve.Linear(0.0f, 1.0f, 0.3f, 0.0f));
+        reward.Animator = AddAnimator(reward, hidden, open, close);
         return reward;
     }
 
@@ -1016,6 +1030,14 @@ public static class MainScene
         Animator animator = component.gameObject.AddComponent<Animator>();
         animator.runtimeAnimatorController = new RuntimeAnimatorController(clips);
         return animator;
+    }
+
+    /// <summary>
+    /// A step curve for an object's active state: off from the clip's start, on from the given time.
+    /// </summary>
+    private static AnimationCurve ShownFrom(float time)
+    {
+        return new AnimationCurve(new Keyframe(0.0f, 0.0f, 0.0f, float.PositiveInfinity), new Keyframe(time, 1.0f));
     }
 
     private static AnimationEvent At(float time, string functionName, int intParameter = 0)

@@ -92,6 +92,7 @@ public class MenuPanel : MonoBehaviour, IMenuButtonHandler {
         GamePanel gamePanel = CanvasManager.Instance.GamePanel;
         PuzzleManager puzzleManager = gamePanel.GetPuzzleManager();
         puzzleManager.SetupPuzzle(gamePanel.Board, false);
+        gamePanel.PlayPuzzleNumberAnimation(GameInfo.Instance.GetCurrentPuzzleIndex(), false);
 
         gamePanel.SetAllUIVisible(true, false);
         }

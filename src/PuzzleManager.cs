@@ -305,6 +305,16 @@ public class PuzzleManager
         GameInfo gameInfo = GameInfo.Instance;
         int puzzleIndex = gameInfo.GetCurrentPuzzleIndex();
 
+        // A tutorial left open from the previous puzzle is closed first. This lets SetupTutorial
+        // start fresh from index 0.
+        if (m_TutorialIndex != -1)
+        {
+            m_TutorialIndex = -1;
+            board.UnlockInput();
+            m_TokenManager.UnpauseAnimation();
+            m_GamePanel.TutorialPanel.Close(true);
+        }
+
         // Indices below the training count use hand-made levels, and later indices are generated.
         // For example, with 10 training puzzles, index 10 is the first generated one.
         if (puzzleIndex < gameInfo.TrainingPuzzles.Count)
@@ -391,16 +401,6 @@ public class PuzzleManager
         m_PuzzleTimer = 0f;
         m_MovesDone.Clear();
         m_StackedUndo = 0;
-
-        // A tutorial left open from the previous puzzle is closed first. This lets SetupTutorial
-        // start fresh from index 0.
-        if (m_TutorialIndex != -1)
-        {
-            m_TutorialIndex = -1;
-            board.UnlockInput();
-            m_TokenManager.UnpauseAnimation();
-            m_GamePanel.TutorialPanel.Close(true);
-        }
 
         SetupTutorial(board);
     }

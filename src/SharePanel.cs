@@ -31,7 +31,7 @@ public class SharePanel : MonoBehaviour
         // removed first.
         foreach (GameObject rune in m_InstantiatedRunes)
         {
-            Destroy(rune);
+            DestroyImmediate(rune);
         }
         m_InstantiatedRunes.Clear();
 

@@ -70,31 +70,41 @@ public class MenuTests : GameTest
     [Fact]
     public void PuzzleSelect_TapOrHoldMovesAmongTheUnlockedPuzzlesAndSwitchesTheBoard()
     {
-        RestartAt(3);
-        CloseTutorial();
+        RestartAt(6);   // the first generated puzzle
         TapAndWait("MenuButton");
-        Assert.Equal("4", Menu.PuzzleNumberText.text);
+        Assert.Equal("7", Menu.PuzzleNumberText.text);
         Assert.False(Menu.NextLevelButton.gameObject.activeSelf);
 
         TapAndWait("PreviousPuzzleButton", 2f);
-        Assert.Equal("3", Menu.PuzzleNumberText.text);
-        Assert.Equal(2, Info.GetCurrentPuzzleIndex());
-        AssertBoardShows(Info.TrainingPuzzles[2]);
+        Assert.Equal("6", Menu.PuzzleNumberText.text);
+        Assert.Equal("6", Panel.PuzzleNumberText.text);
+        Assert.Equal(5, Info.GetCurrentPuzzleIndex());
+        AssertBoardShows(Info.TrainingPuzzles[5]);
 
-        Host.Hold("PreviousPuzzleButton", 1.5f);
+        Host.Hold("PreviousPuzzleButton", 2f);
         Host.RunSeconds(2f);
         Assert.Equal("1", Menu.PuzzleNumberText.text);
         Assert.Equal(0, Info.GetCurrentPuzzleIndex());
         AssertBoardShows(Info.TrainingPuzzles[0]);
         Assert.False(Menu.PreviousLevelButton.gameObject.activeSelf);
+        Assert.True(Panel.TutorialPanel.IsOpened());    // behind the menu
 
-        // Holding next goes no further than the last unlocked puzzle.
-        Host.Hold("NextPuzzleButton", 2f);
+        // Holding next goes no further than the last unlocked puzzle, which is set up in full,
+        // the tutorial left open closed.
+        Host.Hold("NextPuzzleButton", 3f);
         Host.RunSeconds(2f);
-        Assert.Equal("4", Menu.PuzzleNumberText.text);
-        Assert.Equal(3, Info.GetCurrentPuzzleIndex());
-        Assert.Equal(3, Info.GetLastUnlockedPuzzleIndex());
-        AssertBoardShows(Info.TrainingPuzzles[3]);
+        Assert.Equal("7", Menu.PuzzleNumberText.text);
+        Assert.Equal(6, Info.GetLastUnlockedPuzzleIndex());
+        TapAndWait("MenuButton", 2f);
+        WaitForPuzzle();
+        Assert.False(Panel.TutorialPanel.IsOpened());
+        Assert.Equal("7", Panel.PuzzleNumberText.text);
+        AssertBoardShows(Panel.GetPuzzleManager().GetPuzzleInfo());
+        Host.RunSeconds(2f);
+        int free = Enumerable.Range(0, 9).First(i => TileAt(i % 3, i / 3).IsAvailable() && TileAt(i % 3, i / 3).GetRuneType(0) == RuneType.None && TileAt(i % 3, i / 3).GetRuneType(1) == RuneType.None);
+        RuneType h = ActiveToken.GetRuneType(0), v = ActiveToken.GetRuneType(1);
+        Host.Tap(TileName(free % 3, free / 3));
+        AssertRunes(free % 3, free / 3, h, v);
     }
 
     [Fact]

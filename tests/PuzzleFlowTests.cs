@@ -49,7 +49,9 @@ public class PuzzleFlowTests : GameTest
         Host.Tap(TileName(2, 1));   // completes row 1
         Host.RunSeconds(2f);
         Assert.False(TileAt(1, 1).IsAvailable());   // board being taken down
-        Host.RunSeconds(2f);
+        ServiceTests.RunUntil(() => Shows("Daily gift"));
+        Assert.False(Shows("Total"));   // the lines show in turn, Total last
+        Host.RunSeconds(1f);
 
         EndGamePanel end = CanvasManager.Instance.EndGamePanel;
         Assert.True(end.gameObject.activeInHierarchy);
@@ -78,6 +80,20 @@ public class PuzzleFlowTests : GameTest
             Assert.Equal(next.BoardShape[i], TileAt(i % 3, i / 3).IsAvailable());
             Assert.Equal(next.VRunes[i], TileAt(i % 3, i / 3).GetRuneType(1));
         }
+
+        // Puzzle 1 again, chosen in the menu: nothing is earned, so no line shows, Total neither.
+        CloseTutorial();
+        foreach (string button in new[] { "MenuButton", "PreviousPuzzleButton", "MenuButton" })
+        {
+            Host.Tap(button);
+            Host.RunSeconds(1f);
+        }
+        CloseTutorial();
+        Host.Tap(TileName(2, 1));
+        Host.RunSeconds(8f);
+        Assert.True(end.gameObject.activeInHierarchy);
+        Assert.False(Shows("Total"));
+        Assert.Equal(before + earned, Info.GetNumCredits());
     }
 
     [Fact]
@@ -130,6 +146,7 @@ public class PuzzleFlowTests : GameTest
         Assert.True(Board.IsInputLocked());
 
         Host.Tap(TileName(2, 1));   // advances the tutorial, drops nothing
+        Host.Tap("TutorialPanel");  // taken only once the next text is shown
         AssertRunes(2, 1, RuneType.None, RuneType.None);
         Assert.Equal(RuneType.Color1, ActiveToken.GetRuneType(0));
         Host.RunSeconds(1f);
@@ -142,7 +159,6 @@ public class PuzzleFlowTests : GameTest
         Assert.False(Panel.TutorialPanel.IsOpened());
         Assert.False(Board.IsInputLocked());
         Host.Tap(TileName(2, 1));   // now it drops (and the row then clears)
-        Assert.Equal(RuneType.Color1, TileAt(2, 1).GetRuneType(0));
         Assert.Equal(RuneType.Color1, TileAt(2, 1).GetRuneType(0));
     }
 }

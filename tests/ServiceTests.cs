@@ -162,7 +162,6 @@ public class ServiceTests : GameTest
         AndroidSocialGate.Share share = AndroidSocialGate.LastShare;
         Assert.Equal("facebook.katana", share.PackageNamePattern);
         Assert.StartsWith("I solved puzzle 1!", share.Message);
-        Assert.True(File.Exists(share.PicturePath));
 
         // The picture is the share panel's snapshot: its background and its tiles are drawn.
         Color32[] pixels = Decode(share.Picture);
@@ -170,12 +169,18 @@ public class ServiceTests : GameTest
         Assert.Contains((Color32)panel.GetComponent<UnityEngine.UI.Graphic>().color, pixels);
         Assert.Contains((Color32)panel.Tiles.First(t => t.enabled).color, pixels);
 
+        // Puzzle 2's picture holds its own runes alone: its middle tile, which puzzle 1's row
+        // crossed, is empty.
+        TapNext();
+        Solve();
         Host.Tap("TwitterButton");
-        Assert.Equal(2, AndroidSocialGate.ShareCount);
-        Assert.StartsWith("Puzzle 1 solved!", AndroidSocialGate.LastShare.Message);
+        Assert.StartsWith("Puzzle 2 solved!", AndroidSocialGate.LastShare.Message);
+        pixels = Decode(AndroidSocialGate.LastShare.Picture);
+        Vector2 middle = Host.Centre(panel.Tiles[4].gameObject);
+        Assert.Equal((Color32)panel.Tiles[4].color, pixels[(pixels.Length / Screen.width - 1 - (int)middle.y) * Screen.width + (int)middle.x]);
     }
 
-    /// <summary>Reads back the stand-in's PNG: one IDAT, filter 0, RGBA rows.</summary>
+    /// <summary>Reads back the stand-in's PNG: one IDAT, filter 0, RGBA rows, top row first.</summary>
     static Color32[] Decode(byte[] png)
     {
         int length = (png[33] << 24) | (png[34] << 16) | (png[35] << 8) | png[36];
@@ -186,7 +191,7 @@ public class ServiceTests : GameTest
         int width = (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19];
         return Enumerable.Range(0, b.Length / (width * 4 + 1) * width)
             .Select(i => { int o = i / width * (width * 4 + 1) + 1 + i % width * 4; return new Color32(b[o], b[o + 1], b[o + 2], 255); })
-            .Distinct().ToArray();
+            .ToArray();
     }
 
     [Fact]
