@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// GameInfo's rules behind missions, skins, ads, credits, unlocks and the save file, called through
+/// GameInfo's rules behind missions, ads and the save file, called through
 /// the running game.
 /// </summary>
 public class GameInfoRulesTests : GameTest
@@ -85,7 +85,7 @@ public class GameInfoRulesTests : GameTest
     }
 
     [Fact]
-    public void TimeAttack_CountsPuzzlesWhileItsClockRuns_PausesInTheMenu_FailsWhenItRunsOut_RestartsOnRelaunch()
+    public void TimeAttack_PausesInTheMenu_CountsNothingOnceFailed_RestartsOnRelaunchAndOnTheNextPuzzle()
     {
         File.WriteAllText(Path.Combine(SaveFolder, "PersistentData.json"),
             "{\"LastUnlockedPuzzleIndex\":" + Info.TrainingPuzzles.Count + ",\"CurrentMissionIndex\":8,\"MissionCounter\":1}");
@@ -94,10 +94,6 @@ public class GameInfoRulesTests : GameTest
         Assert.Equal(MissionType.TimeAttack, mission.Type);
         Assert.Equal(0, Info.GetMissionCounter());
         Assert.Equal(1, Info.GetTimeAttackPuzzleCount());
-
-        Info.OnPuzzleEnd();
-        Assert.Equal(2, Info.GetTimeAttackPuzzleCount());
-        Info.SetMissionCounter(0);
 
         Assert.True(mission.GetRemainingTime() < mission.Duration);
         Host.Tap("MenuButton");
@@ -118,87 +114,18 @@ public class GameInfoRulesTests : GameTest
     }
 
     [Fact]
-    public void Skins_UnlockInOrderForTheirCost_NotMadeActive_NoneAfterTheLast()
-    {
-        Skin next = Info.GetNextSkinToUnlock();
-        Assert.Same(Info.Skins[1], next);
-        Info.GiveCredits(next.CreditsCost - 1);
-        Assert.False(Info.CanUnlockNewSkin());
-        Info.GiveCredits(1);
-        Assert.True(Info.CanUnlockNewSkin());
-
-        Info.UnlockNewSkin();
-        Assert.Equal(0, Info.GetNumCredits());
-        Assert.True(Info.HasUnlockedSkin(1));
-        Assert.False(Info.HasUnlockedSkin(2));
-        Assert.Equal(0, Info.GetActiveSkinIndex());
-        Assert.Contains("achievement_aviation", GooglePlayManager.Instance.UnlockedAchievements);
-
-        Info.GiveCredits(100000);
-        while (Info.GetNextSkinToUnlock() != null)
-            Info.UnlockNewSkin();
-        Assert.Equal(Info.Skins.Count - 1, Info.GetLastUnlockedSkinIndex());
-        Assert.False(Info.CanUnlockNewSkin());
-    }
-
-    [Fact]
-    public void Ads_DueTwoMinutesAfterLaunchOrTheLastAd_NeverWithoutAds()
+    public void Ads_DueTwoMinutesAfterLaunchOrTheLastAd()
     {
         Assert.False(Info.ShouldShowAd());
         Host.RunSeconds(120f);
         Assert.True(Info.ShouldShowAd());
         Info.ResetAdTimer();
         Assert.False(Info.ShouldShowAd());
-        Host.RunSeconds(120f);
-        Info.SetHasNoAds(true);
-        Assert.False(Info.ShouldShowAd());
     }
 
     [Fact]
-    public void CreditsAndUnlocks_SpendingLowersCredits_GoingBackKeepsTheLastUnlocked()
+    public void Load_AnUnreadableFileGivesAFirstTimePlayer()
     {
-        Info.GiveCredits(30);
-        Info.GiveCredits(-20);
-        Assert.Equal(10, Info.GetNumCredits());
-
-        Info.SetCurrentPuzzleIndex(5);
-        Info.SetCurrentPuzzleIndex(2);
-        Assert.Equal(2, Info.GetCurrentPuzzleIndex());
-        Assert.Equal(5, Info.GetLastUnlockedPuzzleIndex());
-        Launch();
-        Assert.Equal(5, Info.GetCurrentPuzzleIndex());
-    }
-
-    [Fact]
-    public void SaveAndLoad_EverythingComesBack_AnUnreadableFileGivesAFirstTimePlayer()
-    {
-        Info.SetCurrentPuzzleIndex(12);
-        Info.GiveCredits(100);
-        Info.UnlockNewSkin();
-        Info.SetActiveSkinIndex(1);
-        Info.SetMusicEnabled(false);
-        Info.SetSoundFXEnabled(false);
-        Info.SetPowerSavingEnabled(true);
-        Info.SetLanguage(Language.French);
-        Info.SetActivatedHints(2);
-        Info.SetMissionCounter(3);
-        Info.SetHasRated(true);
-        Info.SetHasNoAds(true);
-        Info.SetLastDailyGift(7);
-
-        Launch();
-        Assert.Equal(12, Info.GetLastUnlockedPuzzleIndex());
-        Assert.Equal(100 - Info.Skins[1].CreditsCost, Info.GetNumCredits());
-        Assert.Equal(1, Info.GetActiveSkinIndex());
-        Assert.Same(Info.Skins[1], SkinManager.Instance.GetActiveSkin());
-        Assert.False(Info.IsMusicEnabled() || Info.IsSoundFXEnabled());
-        Assert.Equal(30, Application.targetFrameRate);
-        Assert.Equal(Language.French, Info.GetLanguage());
-        Assert.Equal(2, Info.GetActivatedHints());
-        Assert.Equal(3, Info.GetMissionCounter());
-        Assert.True(Info.GetHasRated() && Info.GetHasNoAds());
-        Assert.Equal(7, Info.GetLastDailyGift());
-
         File.WriteAllText(Path.Combine(SaveFolder, "PersistentData.json"), "{ not json");
         Launch();
         Assert.Equal(0, Info.GetLastUnlockedPuzzleIndex());

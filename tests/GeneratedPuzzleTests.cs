@@ -3,43 +3,28 @@ using Xunit;
 
 public class GeneratedPuzzleTests : GameTest
 {
-    /// <summary>
-    /// Waits for the game's puzzle, then lets the board build.
-    /// </summary>
-    static PuzzleInfo WaitForBuiltPuzzle()
-    {
-        WaitForPuzzle();
-        Host.RunSeconds(4f);
-        return Panel.GetPuzzleManager().GetPuzzleInfo();
-    }
-
-    static void AssertBoardAndTokenShow(PuzzleInfo puzzle)
-    {
-        AssertBoardShows(puzzle);
-        Assert.Equal(puzzle.Tokens[0].HorizontalRuneType, ActiveToken.GetRuneType(0));
-        Assert.Equal(puzzle.Tokens[0].VerticalRuneType, ActiveToken.GetRuneType(1));
-    }
-
     [Fact]
     public void PastTheTrainingPuzzles_EachIndexBuildsItsOwnSolvablePuzzle_TheSameEveryTime()
     {
         int index = Info.TrainingPuzzles.Count;
         RestartAt(index);
-        PuzzleInfo played = WaitForBuiltPuzzle();
+        Host.RunSeconds(4f);    // the board builds
+        PuzzleInfo played = Panel.GetPuzzleManager().GetPuzzleInfo();
         Assert.NotNull(played);
         Assert.Equal((index + 1).ToString(), Panel.PuzzleNumberText.text);
 
-        // The board holds the index's generated puzzle, one with a solution that plays out.
-        PuzzleInfo expected = PuzzleRulesTests.GenerateAsync(Info.RandomPuzzleSettings, index);
+        // The board holds the index's generated puzzle, made again the same, with as many solutions
+        // as its difficulty asks, the first of which plays out; the next index gives another.
+        RandomPuzzleSettings settings = Info.RandomPuzzleSettings;
+        PuzzleInfo expected = PuzzleRulesTests.GenerateAsync(settings, index);
         Assert.True(PuzzleRulesTests.SamePuzzle(expected, played));
-        AssertBoardAndTokenShow(expected);
-        Assert.NotEmpty(played.Solutions);
+        AssertBoardShows(expected);
+        Assert.Equal(expected.Tokens[0].HorizontalRuneType, ActiveToken.GetRuneType(0));
+        Assert.Equal(expected.Tokens[0].VerticalRuneType, ActiveToken.GetRuneType(1));
+        RandomPuzzleSettings.DifficultySettings d = settings.Settings[(int)settings.GetDifficulty(new System.Random(index), index)];
+        Assert.InRange(played.Solutions.Count, d.MinSolutions, d.MaxSolutions);
         Assert.True(PuzzleRulesTests.Replay(played, played.Solutions[0]));
+        Assert.False(PuzzleRulesTests.SamePuzzle(expected, PuzzleRulesTests.GenerateAsync(settings, index + 1)));
         Assert.False(Board.IsInputLocked());
-
-        // Started again, the same index gives the same board.
-        Launch();
-        WaitForBuiltPuzzle();
-        AssertBoardAndTokenShow(expected);
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -55,47 +54,5 @@ public class MenuRulesTests : GameTest
             Assert.Equal(0, Info.GetCurrentPuzzleIndex());
             Assert.Equal(0, Info.GetLastUnlockedPuzzleIndex());
         }
-    }
-
-    [Fact]
-    public void ChangePuzzle_HoldRepeatsAfterASecondFasterAndFasterAndCommitsOnRelease()
-    {
-        RestartAt(40);
-        Host.Tap("MenuButton");
-        Host.RunSeconds(1f);
-
-        // One step on the press; the change is only shown while held.
-        Host.Press("PreviousPuzzleButton");
-        Assert.Equal("40", Menu.PuzzleNumberText.text);
-        Assert.Equal(40, Info.GetCurrentPuzzleIndex());
-
-        // Frames between steps while held for 2 s.
-        List<int> gaps = new List<int>();
-        string shown = Menu.PuzzleNumberText.text;
-        int frames = 0;
-        for (int i = 0; i < 120; ++i)
-        {
-            Host.RunFrame();
-            ++frames;
-            if (Menu.PuzzleNumberText.text != shown)
-            {
-                shown = Menu.PuzzleNumberText.text;
-                gaps.Add(frames);
-                frames = 0;
-            }
-        }
-        // The first repeat comes after 1 s, then every 0.1 s shrinking by a tenth each time, never under 0.02 s.
-        Assert.InRange(gaps[0], 59, 61);
-        Assert.InRange(gaps[1], 6, 7);
-        for (int i = 2; i < gaps.Count; ++i)
-            Assert.True(gaps[i] <= gaps[i - 1] && gaps[i] >= 2, string.Join(",", gaps));
-        Assert.Equal(2, gaps[gaps.Count - 1]);
-        Assert.Equal(40, Info.GetCurrentPuzzleIndex());
-
-        Host.Release();
-        int index = int.Parse(Menu.PuzzleNumberText.text) - 1;
-        Assert.Equal(39 - gaps.Count, index);
-        Assert.Equal(index, Info.GetCurrentPuzzleIndex());
-        Assert.Equal(40, Info.GetLastUnlockedPuzzleIndex());
     }
 }

@@ -198,15 +198,10 @@ public class PuzzleRulesTests : GameTest
     }
 
     [Fact]
-    public void AsyncGenerator_DeliversTheIndexsOwnPuzzle_AndCancelStopsIt()
+    public void AsyncGenerator_CancelStopsItWithoutDelivering()
     {
         RandomPuzzleSettings settings = Info.RandomPuzzleSettings;
         int index = Info.TrainingPuzzles.Count + 3;
-        PuzzleInfo puzzle = GenerateAsync(settings, index);
-        RandomPuzzleSettings.DifficultySettings d = settings.Settings[(int)settings.GetDifficulty(new Random(index), index)];
-        Assert.InRange(puzzle.Solutions.Count, d.MinSolutions, d.MaxSolutions);
-        Assert.True(SamePuzzle(puzzle, GenerateAsync(settings, index)));
-        Assert.False(SamePuzzle(puzzle, GenerateAsync(settings, index + 1)));
 
         // Settings no puzzle can meet keep the worker retrying until Cancel; then it ends without
         // delivering.

@@ -141,7 +141,10 @@ public class UndoHintRulesTests : GameTest
         Host.Tap(TileName(free % 3, free / 3));
         Host.RunSeconds(1.5f);
         Assert.False(Board.IsShowingHint());
-        Host.Find("HintButton").GetComponent<HintButton>().OnUseHint();
+        Info.GiveCredits(20);
+        Host.Tap("HintButton");
+        Host.RunSeconds(1f);
+        Host.Tap("HintCreditsButton");
         Host.RunSeconds(2f);
         AssertBoardShows(puzzle);
 
