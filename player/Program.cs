@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using UnityEngine;
 
 /// <summary>
@@ -14,6 +16,8 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
+    private static readonly FieldInfo s_Generator = typeof(PuzzleManager).GetField("m_AsyncPuzzleGenerator", BindingFlags.NonPublic | BindingFlags.Instance);
+
     public static int Main(string[] args)
     {
         string saveFolder = Path.GetFullPath(args.Length > 0 ? args[0] : "save");
@@ -63,7 +67,12 @@ public static class Program
         switch (words[0])
         {
             case "wait":
-                Host.RunSeconds(Number(words[1]));
+                for (int frames = Host.Frames(Number(words[1])); frames > 0; frames--)
+                {
+                    WaitForPuzzle();
+                    Host.RunFrame();
+                }
+                WaitForPuzzle();
                 break;
             case "tap":
                 Host.Tap(words[1]);
@@ -103,6 +112,20 @@ public static class Program
                 throw new ArgumentException("unknown command: " + words[0]);
         }
         return true;
+    }
+
+    /// <summary>
+    /// A generated puzzle is made on its own thread in real time, while the frames here run at once:
+    /// while one is pending, waits for it before the next frame, so that the game has it at the same
+    /// frame on every run.
+    /// </summary>
+    private static void WaitForPuzzle()
+    {
+        PuzzleManager manager = CanvasManager.Instance.GamePanel.GetPuzzleManager();
+        while (manager != null && manager.GetPuzzleInfo() == null && s_Generator.GetValue(manager) != null)
+        {
+            Thread.Sleep(1);
+        }
     }
 
     private static float Number(string word)

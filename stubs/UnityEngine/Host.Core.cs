@@ -134,11 +134,10 @@ namespace UnityEngine
             for (int i = 0; i < n; i++) RunFrame();
         }
 
-        public static void RunSeconds(float seconds)
-        {
-            int n = (int)Math.Ceiling(seconds / FrameStep - 1e-4);
-            RunFrames(Math.Max(n, 0));
-        }
+        // The frames in so many seconds of game time.
+        public static int Frames(float seconds) => Math.Max((int)Math.Ceiling(seconds / FrameStep - 1e-4), 0);
+
+        public static void RunSeconds(float seconds) => RunFrames(Frames(seconds));
 
         // The key goes down and up during the next frame, which is run.
         public static void PressKey(KeyCode key)
