@@ -17,6 +17,16 @@ namespace UnityEngine
         // Implemented by the input side if it keeps state of its own.
         static partial void ResetInput();
 
+        // The persistent data folder the last reset made: the next reset, or the end of the process, removes it.
+        static string s_ResetFolder;
+
+        static Host() { AppDomain.CurrentDomain.ProcessExit += (sender, e) => RemoveResetFolder(); }
+
+        static void RemoveResetFolder()
+        {
+            if (s_ResetFolder != null && Directory.Exists(s_ResetFolder)) Directory.Delete(s_ResetFolder, true);
+        }
+
         public static void Reset()
         {
             World.Clear();
@@ -30,9 +40,10 @@ namespace UnityEngine
             QuitRequested = false;
             OpenedUrls.Clear();
             PlayedClips.Clear();
-            string dir = Path.Combine(Path.GetTempPath(), "unity-standin-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Application.persistentDataPath = dir;
+            RemoveResetFolder();
+            s_ResetFolder = Path.Combine(Path.GetTempPath(), "unity-standin-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(s_ResetFolder);
+            Application.persistentDataPath = s_ResetFolder;
             ResetInput();
         }
 
