@@ -12,7 +12,6 @@ namespace UnityEngine.Advertisements
         /// Ads shown since the program started (or the last ResetForTest).
         /// </summary>
         public static int ShownCount { get; private set; }
-        public static string LastPlacementId { get; private set; }
 
         public static bool IsReady()
         {
@@ -30,7 +29,6 @@ namespace UnityEngine.Advertisements
         public static void Show(string placementId, ShowOptions showOptions)
         {
             ShownCount++;
-            LastPlacementId = placementId;
             Console.WriteLine("ad shown: " + placementId);
             if (showOptions != null && showOptions.resultCallback != null)
             {
@@ -44,7 +42,6 @@ namespace UnityEngine.Advertisements
         public static void ResetForTest()
         {
             ShownCount = 0;
-            LastPlacementId = null;
         }
     }
 }

@@ -28,22 +28,14 @@ namespace Billing
         private static bool s_AnswerNextPaid;
 
         /// <summary>
-        /// Purchases asked for since the program started (or the last ResetForTest).
-        /// </summary>
-        public static int PurchaseCount { get; private set; }
-        public static PurchaseAnswer LastAnswer { get; private set; }
-
-        /// <summary>
         /// Asks to buy a product; the answer is given to onAnswer before this returns.
         /// </summary>
         public static void Purchase(string productId, Action<PurchaseAnswer> onAnswer)
         {
             bool paid = s_AnswerNextPaid;
             s_AnswerNextPaid = false;
-            PurchaseCount++;
 
             PurchaseAnswer answer = new PurchaseAnswer(productId, paid);
-            LastAnswer = answer;
             Console.WriteLine("store: purchase of " + productId + " answered " + (paid ? "paid" : "not paid"));
             if (onAnswer != null)
             {
@@ -60,13 +52,11 @@ namespace Billing
         }
 
         /// <summary>
-        /// For tests: no purchase asked for yet, and the next one answers not paid.
+        /// For tests: the next purchase answers not paid.
         /// </summary>
         public static void ResetForTest()
         {
             s_AnswerNextPaid = false;
-            PurchaseCount = 0;
-            LastAnswer = null;
         }
     }
 }

@@ -14,7 +14,6 @@ public static class AndroidSocialGate
     /// </summary>
     public class Share
     {
-        public string Caption;
         public string Message;
         public string PackageNamePattern;
         public string PicturePath;
@@ -29,7 +28,6 @@ public static class AndroidSocialGate
         ShareCount++;
 
         Share share = new Share();
-        share.Caption = caption;
         share.Message = message;
         share.PackageNamePattern = packageNamePattern;
 

@@ -10,12 +10,7 @@ namespace UnityEngine
         public float time;
         public string functionName = "";
         public int intParameter;
-        public float floatParameter;
-        public string stringParameter = "";
-        public Object objectReferenceParameter;
     }
-
-    public enum WrapMode { Loop = 2 }
 
     public class AnimationClip : Object
     {
@@ -33,8 +28,6 @@ namespace UnityEngine
         }
 
         public float length => m_Length;
-        public WrapMode wrapMode { get; set; }
-        public bool isLooping => wrapMode == WrapMode.Loop;
         public void AddEvent(AnimationEvent evt)
         {
             m_Events.Add(evt);
@@ -61,10 +54,8 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal string m_Name;
-        internal float m_NormalizedTime, m_Length;
+        internal float m_NormalizedTime;
         public float normalizedTime => m_NormalizedTime;
-        public bool loop { get; internal set; }
     }
 
     // One layer. The first clip is the default state, entered whenever the animator is enabled.
@@ -155,13 +146,7 @@ namespace UnityEngine
         {
             if (m_Clip == null) return new AnimatorStateInfo { m_NormalizedTime = 1f };
             float len = m_Clip.length;
-            return new AnimatorStateInfo
-            {
-                m_Name = m_Clip.name,
-                m_Length = len,
-                m_NormalizedTime = len > 0f ? m_Time / len : 1f,
-                loop = m_Clip.isLooping,
-            };
+            return new AnimatorStateInfo { m_NormalizedTime = len > 0f ? m_Time / len : 1f };
         }
 
         // Called once a frame by the host for enabled animators on active objects.
@@ -174,20 +159,17 @@ namespace UnityEngine
             bool fromStart = m_FromStart;
             if (next <= prev && !(fromStart && len <= 0f)) { ApplyCurves(); return; }
             m_FromStart = false;
-            bool loop = clip.isLooping && len > 0f;
-            if (!loop && next > len) next = len;
+            if (next > len) next = len;
             m_Time = next;
             int version = m_Version;
 
             // Event times crossed in (prev, next], or [prev, next] on the first step after entering.
             var due = new List<(float at, AnimationEvent e)>();
-            int k0 = loop ? (int)Math.Floor(prev / len) : 0, k1 = loop ? (int)Math.Floor(next / len) : 0;
-            for (int k = k0; k <= k1; k++)
-                foreach (var e in clip.EventList)
-                {
-                    float at = Math.Min(Math.Max(e.time, 0f), len) + k * len;
-                    if ((at > prev || (fromStart && at >= prev)) && at <= next) due.Add((at, e));
-                }
+            foreach (var e in clip.EventList)
+            {
+                float at = Math.Min(Math.Max(e.time, 0f), len);
+                if ((at > prev || (fromStart && at >= prev)) && at <= next) due.Add((at, e));
+            }
             due.Sort((a, b) => a.at.CompareTo(b.at));
             ApplyCurves();
             foreach (var (_, e) in due)
@@ -201,8 +183,7 @@ namespace UnityEngine
         {
             var clip = m_Clip;
             if (clip == null || clip.m_Curves.Count == 0) return;
-            float len = clip.length;
-            float t = clip.isLooping && len > 0f ? m_Time % len : Math.Min(m_Time, len);
+            float t = Math.Min(m_Time, clip.length);
             foreach (var (path, type, property, curve) in clip.m_Curves)
             {
                 var target = string.IsNullOrEmpty(path) ? transform : transform.Find(path);

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -53,27 +52,13 @@ namespace UnityEngine
             Application.persistentDataPath = path;
         }
 
-        static int Rank(RuntimeInitializeLoadType t) => t switch
-        {
-            RuntimeInitializeLoadType.SubsystemRegistration => 0,
-            RuntimeInitializeLoadType.AfterAssembliesLoaded => 1,
-            RuntimeInitializeLoadType.BeforeSplashScreen => 2,
-            RuntimeInitializeLoadType.BeforeSceneLoad => 3,
-            _ => 4,
-        };
-
-        // Runs the game's static [RuntimeInitializeOnLoadMethod] methods, earlier load types first.
+        // Runs the game's static [RuntimeInitializeOnLoadMethod] methods.
         public static void Load(Assembly game)
         {
-            var methods = new List<(int rank, MethodInfo m)>();
             foreach (var type in game.GetTypes())
                 foreach (var m in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
-                    if (a != null && m.GetParameters().Length == 0) methods.Add((Rank(a.loadType), m));
-                }
-            foreach (var (_, m) in methods.OrderBy(x => x.rank))
-                m.Invoke(null, BindingFlags.DoNotWrapExceptions, null, null, null);
+                    if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() != null && m.GetParameters().Length == 0)
+                        m.Invoke(null, BindingFlags.DoNotWrapExceptions, null, null, null);
         }
 
         public static float FrameStep => Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : 1f / 60f;

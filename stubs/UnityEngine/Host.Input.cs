@@ -245,7 +245,7 @@ namespace UnityEngine.EventSystems
             d.useDragThreshold = true;
             d.pointerPressRaycast = d.pointerCurrentRaycast;
             GameObject hit = d.pointerCurrentRaycast.gameObject;
-            Input.NotifyPointerDown(p);
+            Input.QueueMouseButton(0, true);
 
             ExitEnter(d, hit);
             GameObject press = ExecuteUp<IPointerDownHandler>(hit, h => h.OnPointerDown(d));
@@ -263,7 +263,6 @@ namespace UnityEngine.EventSystems
             PointerEventData d = s_Data;
             if (d == null) { Position = p; return; }
             Hit(d, p);
-            Input.NotifyPointerMove(p);
             ExitEnter(d, d.pointerCurrentRaycast.gameObject);
             if (d.pointerDrag == null || !d.IsPointerMoving()) return;
             if (!d.dragging)
@@ -294,7 +293,7 @@ namespace UnityEngine.EventSystems
             PointerEventData d = s_Data;
             if (d == null) { Position = p; return; }
             Hit(d, p);
-            Input.NotifyPointerUp(p);
+            Input.QueueMouseButton(0, false);
             GameObject over = d.pointerCurrentRaycast.gameObject;
 
             Execute<IPointerUpHandler>(d.pointerPress, h => h.OnPointerUp(d));

@@ -27,7 +27,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<int, object> m_Values = new Dictionary<int, object>();
-        static readonly int s_Color = Shader.PropertyToID("_Color"), s_MainTex = Shader.PropertyToID("_MainTex");
 
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
         public Material(Material source)
@@ -38,8 +37,6 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-
-        T Get<T>(int id, T fallback) => m_Values.TryGetValue(id, out var v) && v is T t ? t : fallback;
 
         public void SetColor(string name, Color value) => m_Values[Shader.PropertyToID(name)] = value;
         public void SetColor(int id, Color value) => m_Values[id] = value;

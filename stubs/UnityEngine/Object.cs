@@ -260,8 +260,7 @@ namespace UnityEngine
                         else if (ps.Length == 1 && arg is AnimationEvent ev)
                         {
                             var pt = ps[0].ParameterType;
-                            object a = pt == typeof(int) ? ev.intParameter : pt == typeof(float) ? ev.floatParameter
-                                : pt == typeof(string) ? ev.stringParameter : pt.IsInstanceOfType(ev.objectReferenceParameter) ? ev.objectReferenceParameter : null;
+                            object a = pt == typeof(int) ? ev.intParameter : null;
                             if (a != null || !pt.IsValueType) { found = m; args = new[] { a }; break; }
                         }
                     }

@@ -38,12 +38,10 @@ namespace UnityEngine
         [SerializeField] private float m_Alpha = 1f;
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private bool m_BlocksRaycasts = true;
-        [SerializeField] private bool m_IgnoreParentGroups;
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
-        public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
 
         public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) { return blocksRaycasts; }
     }
@@ -53,11 +51,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public float depth;
-        public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture;
@@ -83,10 +76,8 @@ namespace UnityEngine
         public void CopyFrom(Camera other)
         {
             if (other == null) return;
-            orthographic = other.orthographic; orthographicSize = other.orthographicSize; fieldOfView = other.fieldOfView;
-            nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane; depth = other.depth;
-            cullingMask = other.cullingMask; clearFlags = other.clearFlags; backgroundColor = other.backgroundColor;
-            targetTexture = other.targetTexture;
+            orthographic = other.orthographic; orthographicSize = other.orthographicSize;
+            clearFlags = other.clearFlags; backgroundColor = other.backgroundColor; targetTexture = other.targetTexture;
             transform.position = other.transform.position;
             transform.rotation = other.transform.rotation;
         }
@@ -303,7 +294,7 @@ namespace UnityEngine
             for (int i = 0; i < t.childCount; i++) CollectGraphics(t.GetChild(i), list);
         }
 
-        /// <summary>Product of the enabled CanvasGroup alphas on the object and above (up to one ignoring its parents).</summary>
+        /// <summary>Product of the enabled CanvasGroup alphas on the object and above.</summary>
         internal static float GroupAlpha(Transform from)
         {
             float a = 1f;
@@ -313,7 +304,6 @@ namespace UnityEngine
                 {
                     if (!g.enabled) continue;
                     a *= g.alpha;
-                    if (g.ignoreParentGroups) return a;
                 }
             }
             return a;

@@ -11,23 +11,19 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
-            timeScale = 1f;
+            time = deltaTime = unscaledTime = realtimeSinceStartup = 0f;
             frameCount = 0;
         }
 
         internal static void Advance(float step)
         {
             frameCount++;
-            unscaledDeltaTime = step;
-            deltaTime = step * timeScale;
+            deltaTime = step;
             unscaledTime += step;
             realtimeSinceStartup += step;
             time += deltaTime;
@@ -42,24 +38,19 @@ namespace UnityEngine
     // Key and button events are queued by the host and seen during the next frame.
     public static class Input
     {
-        static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_QueuedDown = new HashSet<KeyCode>(), s_QueuedUp = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
 
         public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
         public static bool anyKeyDown => s_Down.Count > 0;
-        public static Vector3 mousePosition { get; internal set; }
 
         // Hooks for the host (keys) and the pointer side (mouse button 0 on press/release).
         internal static void QueueKey(KeyCode key, bool down)
         {
-            if (down) { s_QueuedDown.Add(key); s_Held.Add(key); }
-            else { s_QueuedUp.Add(key); s_Held.Remove(key); }
+            if (down) s_QueuedDown.Add(key);
+            else s_QueuedUp.Add(key);
         }
         internal static void QueueMouseButton(int button, bool down) => QueueKey(KeyCode.Mouse0 + button, down);
-        internal static void NotifyPointerDown(Vector2 p) { mousePosition = p; QueueMouseButton(0, true); }
-        internal static void NotifyPointerMove(Vector2 p) => mousePosition = p;
-        internal static void NotifyPointerUp(Vector2 p) { mousePosition = p; QueueMouseButton(0, false); }
 
         internal static void BeginFrame()
         {
@@ -71,8 +62,7 @@ namespace UnityEngine
         internal static void EndFrame() { s_Down.Clear(); s_Up.Clear(); }
         internal static void Reset()
         {
-            s_Held.Clear(); s_QueuedDown.Clear(); s_QueuedUp.Clear(); s_Down.Clear(); s_Up.Clear();
-            mousePosition = Vector3.zero;
+            s_QueuedDown.Clear(); s_QueuedUp.Clear(); s_Down.Clear(); s_Up.Clear();
         }
     }
 
@@ -138,14 +128,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimeInitializeLoadType { AfterSceneLoad = 0, BeforeSceneLoad = 1, AfterAssembliesLoaded = 2, BeforeSplashScreen = 3, SubsystemRegistration = 4 }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public class RuntimeInitializeOnLoadMethodAttribute : Attribute
-    {
-        public RuntimeInitializeOnLoadMethodAttribute() { loadType = RuntimeInitializeLoadType.AfterSceneLoad; }
-        public RuntimeInitializeLoadType loadType { get; }
-    }
+    [AttributeUsage(AttributeTargets.Method)] public class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }

@@ -1,10 +1,9 @@
 // Stand-in for the Unity engine: Transform and RectTransform. Not the engine; only what the game calls.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_Parent;
         internal readonly List<Transform> m_Children = new List<Transform>();
@@ -105,8 +104,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
         internal virtual void CopyLocalFrom(Transform src)
         {

@@ -6,17 +6,14 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler
     {
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
 
-        protected bool isPointerDown;
-        protected bool isPointerInside;
-
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 
-        /// <summary>Interactable itself and in every CanvasGroup above (up to one that ignores its parents).</summary>
+        /// <summary>Interactable itself and in every CanvasGroup above.</summary>
         public virtual bool IsInteractable()
         {
             if (!m_Interactable) return false;
@@ -26,24 +23,12 @@ namespace UnityEngine.UI
                 {
                     if (!g.enabled) continue;
                     if (!g.interactable) return false;
-                    if (g.ignoreParentGroups) return true;
                 }
             }
             return true;
         }
 
-        public virtual void OnPointerDown(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            isPointerDown = true;
-        }
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            isPointerDown = false;
-        }
-        public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
-        public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
+        public virtual void OnPointerDown(PointerEventData eventData) { }
     }
 
     public class Toggle : Selectable, IPointerClickHandler

@@ -113,7 +113,6 @@ namespace UnityEngine.UI
         public virtual bool Raycast(Vector2 sp, Camera eventCamera)
         {
             if (!isActiveAndEnabled) return false;
-            bool ignoreParentGroups = false;
             for (Transform t = transform; t != null; t = t.parent)
             {
                 foreach (Component c in t.GetComponents<Component>())
@@ -122,12 +121,6 @@ namespace UnityEngine.UI
                     if (filter == null) continue;
                     Behaviour b = c as Behaviour;
                     if (b != null && !b.isActiveAndEnabled) continue;
-                    CanvasGroup group = c as CanvasGroup;
-                    if (group != null)
-                    {
-                        if (ignoreParentGroups) continue;
-                        if (group.ignoreParentGroups) ignoreParentGroups = true;
-                    }
                     if (!filter.IsRaycastLocationValid(sp, eventCamera)) return false;
                 }
             }
