@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -17,6 +16,16 @@ namespace UnityEngine
         // Implemented by the input side if it keeps state of its own.
         static partial void ResetInput();
 
+        // The persistent data folder the last reset made: the next reset, or the end of the process, removes it.
+        static string s_ResetFolder;
+
+        static Host() { AppDomain.CurrentDomain.ProcessExit += (sender, e) => RemoveResetFolder(); }
+
+        static void RemoveResetFolder()
+        {
+            if (s_ResetFolder != null && Directory.Exists(s_ResetFolder)) Directory.Delete(s_ResetFolder, true);
+        }
+
         public static void Reset()
         {
             World.Clear();
@@ -30,9 +39,10 @@ namespace UnityEngine
             QuitRequested = false;
             OpenedUrls.Clear();
             PlayedClips.Clear();
-            string dir = Path.Combine(Path.GetTempPath(), "unity-standin-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Application.persistentDataPath = dir;
+            RemoveResetFolder();
+            s_ResetFolder = Path.Combine(Path.GetTempPath(), "unity-standin-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(s_ResetFolder);
+            Application.persistentDataPath = s_ResetFolder;
             ResetInput();
         }
 
@@ -42,27 +52,13 @@ namespace UnityEngine
             Application.persistentDataPath = path;
         }
 
-        static int Rank(RuntimeInitializeLoadType t) => t switch
-        {
-            RuntimeInitializeLoadType.SubsystemRegistration => 0,
-            RuntimeInitializeLoadType.AfterAssembliesLoaded => 1,
-            RuntimeInitializeLoadType.BeforeSplashScreen => 2,
-            RuntimeInitializeLoadType.BeforeSceneLoad => 3,
-            _ => 4,
-        };
-
-        // Runs the game's static [RuntimeInitializeOnLoadMethod] methods, earlier load types first.
+        // Runs the game's static [RuntimeInitializeOnLoadMethod] methods.
         public static void Load(Assembly game)
         {
-            var methods = new List<(int rank, MethodInfo m)>();
             foreach (var type in game.GetTypes())
                 foreach (var m in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
-                    if (a != null && m.GetParameters().Length == 0) methods.Add((Rank(a.loadType), m));
-                }
-            foreach (var (_, m) in methods.OrderBy(x => x.rank))
-                m.Invoke(null, BindingFlags.DoNotWrapExceptions, null, null, null);
+                    if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() != null && m.GetParameters().Length == 0)
+                        m.Invoke(null, BindingFlags.DoNotWrapExceptions, null, null, null);
         }
 
         public static float FrameStep => Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : 1f / 60f;
@@ -134,11 +130,10 @@ namespace UnityEngine
             for (int i = 0; i < n; i++) RunFrame();
         }
 
-        public static void RunSeconds(float seconds)
-        {
-            int n = (int)Math.Ceiling(seconds / FrameStep - 1e-4);
-            RunFrames(Math.Max(n, 0));
-        }
+        // The frames in so many seconds of game time.
+        public static int Frames(float seconds) => Math.Max((int)Math.Ceiling(seconds / FrameStep - 1e-4), 0);
+
+        public static void RunSeconds(float seconds) => RunFrames(Frames(seconds));
 
         // The key goes down and up during the next frame, which is run.
         public static void PressKey(KeyCode key)
