@@ -38,7 +38,6 @@ public class GooglePlayManager
     /// The text printed by the last ShowLeaderBoard or ShowAchievementsUI, null before any.
     /// </summary>
     public string LastShownText { get; private set; }
-    public int ShownCount { get; private set; }
 
     /// <summary>
     /// The result is sent before this returns: a success when signed in.
@@ -124,7 +123,6 @@ public class GooglePlayManager
         }
 
         LastShownText = text;
-        ShownCount++;
         Console.WriteLine(text);
     }
 

@@ -26,9 +26,7 @@ namespace UnityEngine
             return new Vector2(p.x, p.y);
         }
 
-        /// <summary>Press at the object's centre, then one frame.</summary>
-        public static void Press(string name) { Press(Need(name)); }
-        public static void Press(GameObject go) { PointerInput.Down(Centre(go)); RunFrame(); }
+        /// <summary>Press at a screen point, then one frame.</summary>
         public static void Press(Vector2 screenPoint) { PointerInput.Down(screenPoint); RunFrame(); }
 
         /// <summary>Release at the current pointer position, then one frame.</summary>
