@@ -77,6 +77,14 @@ public abstract class GameTest : IDisposable
         return "Tile(" + x + "," + y + ")";
     }
 
+    /// <summary>
+    /// The index (x + 3y) of the first tile on the board with no rune.
+    /// </summary>
+    protected static int FreeTile()
+    {
+        return Enumerable.Range(0, 9).First(i => TileAt(i % 3, i / 3).IsAvailable() && TileAt(i % 3, i / 3).GetRuneType(0) == RuneType.None && TileAt(i % 3, i / 3).GetRuneType(1) == RuneType.None);
+    }
+
     protected static void AssertRunes(int x, int y, RuneType h, RuneType v)
     {
         Assert.Equal(h, TileAt(x, y).GetRuneType(0));

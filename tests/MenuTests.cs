@@ -101,7 +101,7 @@ public class MenuTests : GameTest
         Assert.Equal("7", Panel.PuzzleNumberText.text);
         AssertBoardShows(Panel.GetPuzzleManager().GetPuzzleInfo());
         Host.RunSeconds(2f);
-        int free = Enumerable.Range(0, 9).First(i => TileAt(i % 3, i / 3).IsAvailable() && TileAt(i % 3, i / 3).GetRuneType(0) == RuneType.None && TileAt(i % 3, i / 3).GetRuneType(1) == RuneType.None);
+        int free = FreeTile();
         RuneType h = ActiveToken.GetRuneType(0), v = ActiveToken.GetRuneType(1);
         Host.Tap(TileName(free % 3, free / 3));
         AssertRunes(free % 3, free / 3, h, v);

@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -19,11 +18,6 @@ public class UndoHintRulesTests : GameTest
         Vector2 end = (Vector2)arrow.localPosition + new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * (arrow.sizeDelta.x / Board.transform.localScale.x);
         Vector2 expected = UIUtils.TileSpace2BoardSpace(tile % 3, tile / 3);
         Assert.True((end - expected).magnitude < 1f, "arrow ends at " + end + ", tile at " + expected);
-    }
-
-    static int FreeTile()
-    {
-        return Enumerable.Range(0, 9).First(i => TileAt(i % 3, i / 3).IsAvailable() && TileAt(i % 3, i / 3).GetRuneType(0) == RuneType.None && TileAt(i % 3, i / 3).GetRuneType(1) == RuneType.None);
     }
 
     static void Undo()
