@@ -189,6 +189,6 @@ public class BaseTile : MonoBehaviour
 	{
 		// Accepts a left mouse button or the first touch; other buttons and extra fingers are
 		// ignored.
-		return data.button == PointerEventData.InputButton.Left || data.pointerId == 0;
+		return data.pointerId < 0 && data.button == PointerEventData.InputButton.Left || data.pointerId == 0;
 	}
 }

@@ -1162,10 +1162,10 @@ public class PostClearLineEffect : Effect
 {
     private int m_Count;
     /// <summary>
-    /// There are 4 slots, but rows and columns together can clear up to 6 lines on a 3x3 board in
+    /// One slot for each line: rows and columns together can clear up to 6 lines on a 3x3 board in
     /// one drop.
     /// </summary>
-    private LineClearFX[] m_LineClearFXs = new LineClearFX[4];
+    private LineClearFX[] m_LineClearFXs = new LineClearFX[6];
 
     public PostClearLineEffect() {}
 

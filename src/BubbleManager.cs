@@ -34,15 +34,15 @@ public partial class BubbleManager : MonoBehaviour, ISkinnedElement
     /// </summary>
     public void PregenerateBubbles(BubbleCategory[] spawnSpecs, List<Bubble> pool)
     {
-        // Every bubble made here is left active, because SpawnBubble only toggles bubbles taken
-        // from a pool.
+        // SpawnBubble only toggles bubbles taken from a pool, so each one made here is despawned
+        // into the pool, hidden until it is spawned.
         for (int i = 0; i < spawnSpecs.Length; ++i)
         {
             BubbleCategory category = spawnSpecs[i];
             for (int j = 0; j < category.NumBubbles; ++j)
             {
                 Bubble bubble = SpawnBubble(category, null);
-                pool.Add(bubble);
+                DespawnBubble(bubble, pool);
             }
         }
     }

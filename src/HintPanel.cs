@@ -64,16 +64,19 @@ public class HintPanel : MonoBehaviour, IPointerClickHandler, IMenuButtonHandler
 	/// </summary>
 	public void Close()
 	{
+		MenuButton.TransformToMenuButton();
+		OnMenuButtonClicked();
+	}
+
+	/// <summary>
+	/// Also called by the menu button, which Open turned into this panel's close button.
+	/// </summary>
+	public void OnMenuButtonClicked()
+	{
 		MusicManager.Instance.OnUnpause(0.1f);
 
 		Board.ShowHints();
-		MenuButton.TransformToMenuButton();
-		OnMenuButtonClicked();
 		HintButton.SetInteractable(true);
-	}
-
-	public void OnMenuButtonClicked()
-	{
 		Animator.Play("HintPanelClose");		
 
 		SoundManager.Instance.OnButtonPress();

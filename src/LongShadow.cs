@@ -94,6 +94,8 @@ public class LongShadow : MonoBehaviour, IMaterialModifier, ISkinnedElement {
     }
 
     protected void OnDestroy() {
+        DestroyImmediate(m_ShadowTexture);
+
         SkinManager sm = SkinManager.Instance;
 
         if (sm != null) {

@@ -506,7 +506,7 @@ public class Rune : MonoBehaviour, ICanvasRaycastFilter
 			{
 				SetRuneType(m_FlipRuneType);
 			}
-			else if (m_FlipTimer <= 0f)
+			if (m_FlipTimer <= 0f)
 			{
 				if (m_Dimension == 1)
 				{

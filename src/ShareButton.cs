@@ -47,6 +47,7 @@ public abstract class ShareButton : BaseButton
 			m_Texture = new Texture2D(rt.width, rt.height, TextureFormat.RGB24, false);
 			tempCamera.Render();
 			Canvas.worldCamera = prevWorldCamera;
+			Destroy(rt);
 
 			Texture2D tex = m_Texture;
 			m_Texture = null;

@@ -101,16 +101,16 @@ public class SharePanel : MonoBehaviour
                 RuneType leftRune = GetHRune(puzzleInfo, x - 1, y);
                 if (leftRune == hRune)
                 {
-                    // Growing by the offset while shifting by the same amount moves only the left
-                    // edge; with both neighbours matching the bar grows by 20 and stays centred.
+                    // Growing by the offset while shifting by half of it moves only the left edge;
+                    // with both neighbours matching the bar grows by 20 and stays centred.
                     fakeRune.rectTransform.sizeDelta += new Vector2(EXTEND_OFFSET, 0.0f);
-                    fakeRune.rectTransform.anchoredPosition += new Vector2(-EXTEND_OFFSET, 0.0f);
+                    fakeRune.rectTransform.anchoredPosition += new Vector2(-EXTEND_OFFSET * 0.5f, 0.0f);
                 }
                 RuneType rightRune = GetHRune(puzzleInfo, x + 1, y);
                 if (rightRune == hRune)
                 {
                     fakeRune.rectTransform.sizeDelta += new Vector2(EXTEND_OFFSET, 0.0f);
-                    fakeRune.rectTransform.anchoredPosition += new Vector2(EXTEND_OFFSET, 0.0f);
+                    fakeRune.rectTransform.anchoredPosition += new Vector2(EXTEND_OFFSET * 0.5f, 0.0f);
                 }
             }
 
@@ -128,13 +128,13 @@ public class SharePanel : MonoBehaviour
                 if (topRune == vRune)
                 {
                     fakeRune.rectTransform.sizeDelta += new Vector2(0.0f, EXTEND_OFFSET);
-                    fakeRune.rectTransform.anchoredPosition += new Vector2(0.0f, EXTEND_OFFSET);
+                    fakeRune.rectTransform.anchoredPosition += new Vector2(0.0f, EXTEND_OFFSET * 0.5f);
                 }
                 RuneType bottomRune = GetVRune(puzzleInfo, x, y - 1);
                 if (bottomRune == vRune)
                 {
                     fakeRune.rectTransform.sizeDelta += new Vector2(0.0f, EXTEND_OFFSET);
-                    fakeRune.rectTransform.anchoredPosition += new Vector2(0.0f, -EXTEND_OFFSET);
+                    fakeRune.rectTransform.anchoredPosition += new Vector2(0.0f, -EXTEND_OFFSET * 0.5f);
                 }
             }
         }

@@ -42,6 +42,12 @@ public class SkinElement : MonoBehaviour, IPointerClickHandler
         m_ScreenBoundariesID = Shader.PropertyToID("_ScreenBoundaries");
     }
 
+    private void OnDestroy()
+    {
+        // The row's own material copy, made in SetupSkin.
+        Destroy(Background.material);
+    }
+
     public void SetupSkin(SkinPanel skinPanel, int skinIndex)
     {
         m_SkinPanel = skinPanel;

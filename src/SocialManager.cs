@@ -31,6 +31,7 @@ public class SocialManager
 	public void OnAuthenticate()
 	{
 		m_Authenticated = false;
+		GooglePlayConnection.ActionConnectionResultReceived -= OnAuthenticated;
 		GooglePlayConnection.ActionConnectionResultReceived += OnAuthenticated;
 		GooglePlayConnection.Instance.Connect();
 	}

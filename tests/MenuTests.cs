@@ -129,6 +129,7 @@ public class MenuTests : GameTest
         Assert.Equal(2, Pages.GetCurrentPanel());
         Assert.Equal(2, LitDot());
         Assert.True(Shows(Info.Skins[1].Name));
+        Assert.Null(Host.Find("SkinUnlockBubble0"));    // the spawners' pools wait, hidden
 
         Host.Swipe("SkinsTitle", 300f);
         Host.RunSeconds(1f);
@@ -210,6 +211,7 @@ public class MenuTests : GameTest
         int credits = Info.GetNumCredits();
         TapAndWait("NextLevelButton");
         Assert.True(Shows(Info.Skins[1].Name));
+        Assert.Null(Host.Find("SkinUnlockBubble0"));    // the spawners' pools wait, hidden
         TapAndWait("PayCreditsButton", 6f);
 
         Assert.Equal(1, Info.GetLastUnlockedSkinIndex());
