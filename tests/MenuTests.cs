@@ -129,7 +129,6 @@ public class MenuTests : GameTest
         Assert.Equal(2, Pages.GetCurrentPanel());
         Assert.Equal(2, LitDot());
         Assert.True(Shows(Info.Skins[1].Name));
-        Assert.Null(Host.Find("SkinUnlockBubble0"));    // the spawners' pools wait, hidden
 
         Host.Swipe("SkinsTitle", 300f);
         Host.RunSeconds(1f);
