@@ -390,6 +390,13 @@ public class PuzzleManager
 
         board.RemoveHint();
 
+        // A lock still held for the previous setup, whose board never got ready (another puzzle
+        // was chosen in the menu first), is given back before it is forgotten.
+        if (m_LockInput && !m_BoardReady)
+        {
+            board.UnlockInput();
+        }
+
         m_LockInput = lockInput;
 
         if (m_LockInput)

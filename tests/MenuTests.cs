@@ -70,8 +70,11 @@ public class MenuTests : GameTest
     [Fact]
     public void PuzzleSelect_TapOrHoldMovesAmongTheUnlockedPuzzlesAndSwitchesTheBoard()
     {
-        RestartAt(6);   // the first generated puzzle
-        TapAndWait("MenuButton");
+        // The first generated puzzle, whose menu is opened as soon as its buttons show, before its
+        // board is ready.
+        Info.SetCurrentPuzzleIndex(6);
+        Launch(1f);
+        TapAndWait("MenuButton", 0.35f);
         Assert.Equal("7", Menu.PuzzleNumberText.text);
         Assert.False(Menu.NextLevelButton.gameObject.activeSelf);
 
