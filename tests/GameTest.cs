@@ -116,10 +116,10 @@ public abstract class GameTest : IDisposable
     /// <summary>
     /// Sets the current puzzle through the stored progress, then restarts so the game opens on it.
     /// </summary>
-    protected void RestartAt(int puzzleIndex)
+    protected void RestartAt(int puzzleIndex, float seconds = 6f)
     {
         Info.SetCurrentPuzzleIndex(puzzleIndex);
-        Launch();
+        Launch(seconds);
     }
 
     /// <summary>

@@ -72,8 +72,7 @@ public class MenuTests : GameTest
     {
         // The first generated puzzle, whose menu is opened as soon as its buttons show, before its
         // board is ready.
-        Info.SetCurrentPuzzleIndex(6);
-        Launch(1f);
+        RestartAt(6, 1f);
         TapAndWait("MenuButton", 0.35f);
         Assert.Equal("7", Menu.PuzzleNumberText.text);
         Assert.False(Menu.NextLevelButton.gameObject.activeSelf);
