@@ -468,7 +468,7 @@ public class Tile : BaseTile,
                         tile.SetRuneType( d, RuneType.None );
                     }
 
-                    tile.OnDrop( (BaseTile)token );
+                    tile.OnDrop( token );
 
                     m_Board.OnPostDrop( tile, dst );
                 }
@@ -498,7 +498,7 @@ public class Tile : BaseTile,
 
     public void OnPointerEnter( PointerEventData data )
     {
-        BaseTile draggedObject = m_Board.GetDraggedObject() as BaseTile;
+        BaseTile draggedObject = m_Board.GetDraggedObject();
 
         if( draggedObject != null && !m_Board.IsInputLocked() )
         {
