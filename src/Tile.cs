@@ -45,7 +45,7 @@ public class Tile : BaseTile,
     /// <summary>
     /// Index 0 is horizontal and 1 is vertical, as set in SetQueuedState.
     /// </summary>
-    private RuneType[]          m_QueuedRuneTypes = new RuneType[2];
+    private RuneType[]          m_QueuedRuneTypes = new RuneType[NUM_DIMENSIONS];
 
     private bool                m_HoveringOverTile = false;
 
@@ -56,7 +56,7 @@ public class Tile : BaseTile,
         m_X = x;
         m_Y = y;
 
-        for( int d = 0; d < 2; ++d )
+        for( int d = 0; d < NUM_DIMENSIONS; ++d )
         {
             m_Runes[d] = Instantiate(GameData.Instance.RuneSharedData.RunePrefab[d]).GetComponent<Rune>();
             m_Runes[d].Initialize( m_Board, d, this, UIUtils.TileSpace2BoardSpace(this), m_Board.RunesLayer );
@@ -239,7 +239,7 @@ public class Tile : BaseTile,
             return false;
         }
 
-        for( int d = 0; d < 2; ++d )
+        for( int d = 0; d < NUM_DIMENSIONS; ++d )
         {
             // The drop is refused if any movable rune of the source would land on a dimension this
             // tile already fills.
@@ -260,7 +260,7 @@ public class Tile : BaseTile,
     {
         bool swapped = baseTile.AreRunesSwapped();
 
-        for( int d = 0; d < 2; ++d )
+        for( int d = 0; d < NUM_DIMENSIONS; ++d )
         {
             if( baseTile.HasRune(d) )
             {
@@ -297,7 +297,7 @@ public class Tile : BaseTile,
 
         if( showFX )
         {
-            for( int d = 0; d < 2; ++d )
+            for( int d = 0; d < NUM_DIMENSIONS; ++d )
             {
                 if( sourceTile.HasRune(d) )
                 {
@@ -463,7 +463,7 @@ public class Tile : BaseTile,
 
                     // The source's runes are cleared after the copy; the source then takes the
                     // token's runes, so a tile move also places the token.
-                    for( int d = 0; d < 2; ++d )
+                    for( int d = 0; d < NUM_DIMENSIONS; ++d )
                     {
                         tile.SetRuneType( d, RuneType.None );
                     }
@@ -609,7 +609,7 @@ public class Tile : BaseTile,
 
     public void OnShowRunes()
     {
-        for( int d = 0; d < 2; ++d )
+        for( int d = 0; d < NUM_DIMENSIONS; ++d )
         {
             m_Runes[d].Flip(m_QueuedRuneTypes[d], 0.0f);
         }
@@ -617,7 +617,7 @@ public class Tile : BaseTile,
 
     public void OnHideRunes()
     {
-        for( int d = 0; d < 2; ++d )
+        for( int d = 0; d < NUM_DIMENSIONS; ++d )
         {
             m_Runes[d].Flip(RuneType.None, 0.0f);
         }

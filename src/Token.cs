@@ -25,7 +25,7 @@ public class Token : BaseTile,
     {
         m_Board = board;
 
-        for( int d = 0; d < 2; ++d )
+        for( int d = 0; d < NUM_DIMENSIONS; ++d )
         {
             if( m_Runes[d] != null )
             {
@@ -45,7 +45,7 @@ public class Token : BaseTile,
 
     public void SetHovering( float amount )
     {
-        for( int d = 0; d < 2; ++d )
+        for( int d = 0; d < NUM_DIMENSIONS; ++d )
         {
             m_Runes[d].SetHoveringAmount( amount );
         }
@@ -159,7 +159,7 @@ public class Token : BaseTile,
 
         bool isHoveringTile = true;
 
-        for( int d = 0; d < 2; ++d )
+        for( int d = 0; d < NUM_DIMENSIONS; ++d )
         {
             // Runes already over a tile stay snapped; only the others follow the pointer.
             if( !m_Runes[d].IsHoveringTile() )
