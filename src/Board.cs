@@ -334,7 +334,7 @@ public class Board : MonoBehaviour
             Tile tile = m_AllTiles[i];
             if (tile.IsAvailable())
             {
-                for (int j = 0; j < 2; j++)
+                for (int j = 0; j < BaseTile.NUM_DIMENSIONS; j++)
                 {
                     // A rune already flagged clear-pending counts as gone. This lets the board
                     // report cleared before the clear animation finishes.
@@ -358,7 +358,7 @@ public class Board : MonoBehaviour
         int numUnclearedFlipRunes = 0;
         for (int i = 0; i < m_AllTiles.Count; i++)
         {
-            for (int j = 0; j < 2; j++)
+            for (int j = 0; j < BaseTile.NUM_DIMENSIONS; j++)
             {
                 // Unlike IsCleared, this counts HasRune(j) rather than the flip rune type, so the
                 // two checks can disagree on the same board.
@@ -569,7 +569,7 @@ public class Board : MonoBehaviour
         PostClearLineEffect postClearLineEffect = null;
         
         // for all lines
-        for (int dimension = 0; dimension < 2; dimension++)
+        for (int dimension = 0; dimension < BaseTile.NUM_DIMENSIONS; dimension++)
         {
             for (int line = 0; line < BOARD_SIZE; line++)
             {
