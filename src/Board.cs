@@ -506,8 +506,7 @@ public class Board : MonoBehaviour
 	    // A switch requested while an earlier one is still queued replaces it. Only the latest
 	    // layout is applied.
 	    m_EffectManager.RemoveEffectsOfType<PreSwitchEffect>();
-	    PreSwitchEffect preSwitchEffect = new PreSwitchEffect(shapeMask, hRunes, vRunes);
-	    m_EffectManager.Queue(preSwitchEffect);
+	    m_EffectManager.Queue(new PreSwitchEffect(shapeMask, hRunes, vRunes));
     }
 
     // All the tiles that are available will play an animation in cascade..
