@@ -950,7 +950,7 @@ public class Board : MonoBehaviour
                 m_DragDestinationFX.Initialize(ConnectorsLayer, destinationTile);
             }
 
-            m_DragDestinationFX.transform.localPosition = (Vector3) UIUtils.TileSpace2BoardSpace(destinationTile);
+            m_DragDestinationFX.transform.localPosition = UIUtils.TileSpace2BoardSpace(destinationTile);
             
             BaseTile dragSource = m_DragSourceTile;
             // With no source tile, the drag comes from the active token, so that is what the drop
