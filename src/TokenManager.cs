@@ -239,16 +239,16 @@ public class TokenManager {
 		m_NormalizedTokenHiding = Mathf.Clamp01(m_NormalizedTokenHiding);
 		if (m_NormalizedTokenHiding > 0f) {
 			for (int i = 0; i < m_Tokens.Length; i++) {
-				float test;
+				float tokenHiding;
 				if (m_TokensVisible) {
-					test = Mathf.Clamp01(m_NormalizedTokenHiding + i * 0.1f);
+					tokenHiding = Mathf.Clamp01(m_NormalizedTokenHiding + i * 0.1f);
 				}
 				else {
-					test = Mathf.Clamp01(m_NormalizedTokenHiding - i * 0.1f);
+					tokenHiding = Mathf.Clamp01(m_NormalizedTokenHiding - i * 0.1f);
 				}
 
 				// Hidden tokens drop up to 200 units; the per-index 0.1 shift staggers them.
-				float offsetY = Mathf.Lerp(0f, -200f, EvaluateCurve(test));
+				float offsetY = Mathf.Lerp(0f, -200f, EvaluateCurve(tokenHiding));
 				m_RectTransform[i].anchoredPosition += new Vector2(0f, offsetY);
 			}
 		}
