@@ -37,7 +37,7 @@ public class TokenManager {
 		m_UndoButton = undoButton;
 
 		// The constructor indexes slots 0 to 2 directly, so it needs at least three tokens.
-		tokens[0].transform.localScale = m_BaseScale[0] = new Vector2(1.5f, 1.5f);
+		tokens[0].transform.localScale = m_BaseScale[0] = new Vector2(Token.STANDARD_SCALE, Token.STANDARD_SCALE);
 		tokens[1].transform.localScale = m_BaseScale[1] = new Vector2(NEXT_TOKEN_SCALE, NEXT_TOKEN_SCALE);
 		tokens[2].transform.localScale = m_BaseScale[2] = new Vector2(NEXT_TOKEN_SCALE, NEXT_TOKEN_SCALE);
 	}
