@@ -20,9 +20,9 @@ public class Connector : MonoBehaviour
         m_Tile2 = tile2;
         // Tiles with the same X sit one above the other, so the bar between them runs along rune
         // index 1.
-        bool isHorizontal = (m_Tile1.GetX() == m_Tile2.GetX());
-        m_Rune1 = m_Tile1.GetVisualRune(isHorizontal ? 1 : 0);
-        m_Rune2 = m_Tile2.GetVisualRune(isHorizontal ? 1 : 0);
+        bool isVertical = (m_Tile1.GetX() == m_Tile2.GetX());
+        m_Rune1 = m_Tile1.GetVisualRune(isVertical ? 1 : 0);
+        m_Rune2 = m_Tile2.GetVisualRune(isVertical ? 1 : 0);
 
         Vector2 p1 = UIUtils.TileSpace2BoardSpace(m_Tile1);
         Vector2 p2 = UIUtils.TileSpace2BoardSpace(m_Tile2);
