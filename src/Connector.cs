@@ -55,10 +55,10 @@ public class Connector : MonoBehaviour
         // size, so it shrinks or grows smoothly.
         recttr.sizeDelta = Vector2.Lerp(GetTargetScale(scale) * 33.0f, recttr.sizeDelta, TimeHelper.FrameIndependentMulFactor(0.7f));
         Vector2 pos = m_BasePosition; 
-        float shrinkFactor = (m_Rune1.GetDimension() == 0)	? recttr.sizeDelta.x : recttr.sizeDelta.y;
+        float barLength = (m_Rune1.GetDimension() == 0)	? recttr.sizeDelta.x : recttr.sizeDelta.y;
         // While shrinking, the bar is pushed toward one tile by half the missing length, e.g.
         // length 13 of 33 shifts it by 10.
-        Vector2 posOffset = (m_Rune1.GetDimension() == 0) ? new Vector2((33 - shrinkFactor) * 0.5f, 0) : new Vector2(0, (33 - shrinkFactor) * 0.5f);
+        Vector2 posOffset = (m_Rune1.GetDimension() == 0) ? new Vector2((33 - barLength) * 0.5f, 0) : new Vector2(0, (33 - barLength) * 0.5f);
         // It collapses toward tile 1 when tile 2's rune is hovering or empty, otherwise toward
         // tile 2.
         if (m_Rune2.IsHovering() || m_Rune2.GetRuneType() == RuneType.None)
@@ -68,7 +68,7 @@ public class Connector : MonoBehaviour
         recttr.anchoredPosition = pos;
 			
         // Full length gives roundedness 0.3; a fully collapsed bar gives 1.0.
-        RoundedRect.SetGlobalRoundedness(Mathf.Lerp(1.0f, 0.3f, shrinkFactor / 33.0f));
+        RoundedRect.SetGlobalRoundedness(Mathf.Lerp(1.0f, 0.3f, barLength / 33.0f));
     }
 		
     /// <summary>
