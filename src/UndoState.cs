@@ -114,8 +114,7 @@ public class UndoState
             {
                 Board.ClearedLineInfo info = m_ClearedLines[i];
 
-                GameObject fxObjectLeft = GameObject.Instantiate(board.LineClearFXPrefab);
-                LineClearFX fxLeft = fxObjectLeft.GetComponent<LineClearFX>();
+                LineClearFX fxLeft = GameObject.Instantiate(board.LineClearFXPrefab).GetComponent<LineClearFX>();
                 fxLeft.Initialize(board, info.m_FXPosition, info.m_RuneType, info.m_Dimension, info.m_Length);
                 // Only the first effect gets the callback, so the restore runs once however many
                 // lines were cleared.
