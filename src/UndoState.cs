@@ -114,11 +114,11 @@ public class UndoState
             {
                 Board.ClearedLineInfo info = m_ClearedLines[i];
 
-                LineClearFX fxLeft = GameObject.Instantiate(board.LineClearFXPrefab).GetComponent<LineClearFX>();
-                fxLeft.Initialize(board, info.m_FXPosition, info.m_RuneType, info.m_Dimension, info.m_Length);
+                LineClearFX lineClearFX = GameObject.Instantiate(board.LineClearFXPrefab).GetComponent<LineClearFX>();
+                lineClearFX.Initialize(board, info.m_FXPosition, info.m_RuneType, info.m_Dimension, info.m_Length);
                 // Only the first effect gets the callback, so the restore runs once however many
                 // lines were cleared.
-                fxLeft.PlayUndoAnimation((i == 0) ? new LineClearFX.AnimationEndCallback(OnFXAnimationEnd) : null);
+                lineClearFX.PlayUndoAnimation((i == 0) ? new LineClearFX.AnimationEndCallback(OnFXAnimationEnd) : null);
             }
 
             SoundManager.Instance.OnUndoClearLine();
