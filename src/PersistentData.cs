@@ -29,8 +29,7 @@ class PersistentData
     /// </summary>
     public PersistentData()
     {
-        SystemLanguage systemLanguage = Application.systemLanguage;
-        switch (systemLanguage)
+        switch (Application.systemLanguage)
         {
             case SystemLanguage.French:
                 Language = global::Language.French;
