@@ -167,7 +167,6 @@ public class SkinElement : MonoBehaviour, IPointerClickHandler
 
     private Color TintColor(Color color, float intensity)
     {
-        Color tintColor = new Color(0.1f, 0.1f, 0.1f, color.a);
-        return Color.Lerp(color, tintColor, intensity);
+        return Color.Lerp(color, new Color(0.1f, 0.1f, 0.1f, color.a), intensity);
     }
 }
