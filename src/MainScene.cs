@@ -155,40 +155,40 @@ public static class MainScene
         return new SoundSettings { AudioClip = Clip(name, seconds) };
     }
 
-    private static void BuildSoundManager(SoundManager sound)
+    private static void BuildSoundManager(SoundManager soundManager)
     {
-        sound.GameStart = Sound("GameStart", 1.0f);
-        sound.ButtonDown = Sound("ButtonDown");
-        sound.ButtonUp = Sound("ButtonUp");
-        sound.PlayButtonDown = Sound("PlayButtonDown");
-        sound.PlayButtonUp = Sound("PlayButtonUp");
-        sound.TokenInteract = Sound("TokenInteract");
-        sound.TokenDrop = Sound("TokenDrop");
-        sound.TokenRotate1 = Sound("TokenRotate1");
-        sound.TokenRotate2 = Sound("TokenRotate2");
-        sound.LineCleared = new SoundSettings[] { Sound("LineCleared1"), Sound("LineCleared2"), Sound("LineCleared3") };
-        sound.LineClearedEnd = Sound("LineClearedEnd");
-        sound.TileSnap = Sound("TileSnap");
-        sound.CannotDrop = Sound("CannotDrop");
-        sound.HintDrop = Sound("HintDrop");
-        sound.HintTurn = Sound("HintTurn");
-        sound.HintUndo = Sound("HintUndo");
-        sound.BoardConstruct = Sound("BoardConstruct", 0.5f);
-        sound.BoardDeconstruct = Sound("BoardDeconstruct", 0.5f);
-        sound.BoardSwitch = Sound("BoardSwitch", 0.5f);
-        sound.RewardElement = Sound("RewardElement");
-        sound.FacebookTwitter = Sound("FacebookTwitter");
-        sound.PlayButton = Sound("PlayButton");
-        sound.EndGamePanelOpen = Sound("EndGamePanelOpen");
-        sound.EndGamePanelClose = Sound("EndGamePanelClose");
-        sound.PuzzleComplete = Sound("PuzzleComplete");
-        sound.UndoClearLine = Sound("UndoClearLine");
-        sound.UndoMove = Sound("UndoMove");
-        sound.UndoDrop = Sound("UndoDrop");
-        sound.LogoAnimation = Sound("LogoAnimation", 0.5f);
-        sound.PayCredits = Sound("PayCredits");
-        sound.UnlockAnimation = Sound("UnlockAnimation", 1.0f);
-        sound.Credits = Sound("Credits", 1.0f);
+        soundManager.GameStart = Sound("GameStart", 1.0f);
+        soundManager.ButtonDown = Sound("ButtonDown");
+        soundManager.ButtonUp = Sound("ButtonUp");
+        soundManager.PlayButtonDown = Sound("PlayButtonDown");
+        soundManager.PlayButtonUp = Sound("PlayButtonUp");
+        soundManager.TokenInteract = Sound("TokenInteract");
+        soundManager.TokenDrop = Sound("TokenDrop");
+        soundManager.TokenRotate1 = Sound("TokenRotate1");
+        soundManager.TokenRotate2 = Sound("TokenRotate2");
+        soundManager.LineCleared = new SoundSettings[] { Sound("LineCleared1"), Sound("LineCleared2"), Sound("LineCleared3") };
+        soundManager.LineClearedEnd = Sound("LineClearedEnd");
+        soundManager.TileSnap = Sound("TileSnap");
+        soundManager.CannotDrop = Sound("CannotDrop");
+        soundManager.HintDrop = Sound("HintDrop");
+        soundManager.HintTurn = Sound("HintTurn");
+        soundManager.HintUndo = Sound("HintUndo");
+        soundManager.BoardConstruct = Sound("BoardConstruct", 0.5f);
+        soundManager.BoardDeconstruct = Sound("BoardDeconstruct", 0.5f);
+        soundManager.BoardSwitch = Sound("BoardSwitch", 0.5f);
+        soundManager.RewardElement = Sound("RewardElement");
+        soundManager.FacebookTwitter = Sound("FacebookTwitter");
+        soundManager.PlayButton = Sound("PlayButton");
+        soundManager.EndGamePanelOpen = Sound("EndGamePanelOpen");
+        soundManager.EndGamePanelClose = Sound("EndGamePanelClose");
+        soundManager.PuzzleComplete = Sound("PuzzleComplete");
+        soundManager.UndoClearLine = Sound("UndoClearLine");
+        soundManager.UndoMove = Sound("UndoMove");
+        soundManager.UndoDrop = Sound("UndoDrop");
+        soundManager.LogoAnimation = Sound("LogoAnimation", 0.5f);
+        soundManager.PayCredits = Sound("PayCredits");
+        soundManager.UnlockAnimation = Sound("UnlockAnimation", 1.0f);
+        soundManager.Credits = Sound("Credits", 1.0f);
     }
 
     private static void BuildGameData(GameData gameData)
