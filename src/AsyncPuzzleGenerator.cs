@@ -52,9 +52,9 @@ public class AsyncPuzzleGenerator
         // puzzle.
         while (puzzleInfo == null && !m_Cancelled)
         {
-            puzzleInfo = PuzzleGenerator.Generate(random, boardShape, 3, 3, 
+            puzzleInfo = PuzzleGenerator.Generate(random, boardShape, RandomPuzzleSettings.MIN_TOKENS, RandomPuzzleSettings.MAX_TOKENS, 
                                                   difficultySettings.MinSolutions, difficultySettings.MaxSolutions,
-                                                  4, difficultySettings.DragProbability);
+                                                  RandomPuzzleSettings.MAX_COLORS, difficultySettings.DragProbability);
         }
         
         lock (m_Thread)
