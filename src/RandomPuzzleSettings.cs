@@ -40,7 +40,7 @@ public class RandomPuzzleSettings
 
 		// Hard takes the first hardIntervalSize of [0,1); at t=0.5 that is 0.5, so p in 0..0.49
 		// gives Hard.
-		float p = (float)random.Next(0, 100) * 0.01f;
+		float p = random.Next(0, 100) * 0.01f;
 		if (p < hardIntervalSize)
 			return PuzzleDifficulty.Hard;
 
