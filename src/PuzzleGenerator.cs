@@ -10,8 +10,8 @@ public static class PuzzleGenerator
     /// Scratch buffers that let GenerateDragMove roll back a failed attempt; shared static state,
     /// so generation is not reentrant.
     /// </summary>
-    static RuneType[]	m_BackupHRune = new RuneType[Board.BOARD_SIZE * Board.BOARD_SIZE];
-    static RuneType[]	m_BackupVRune = new RuneType[Board.BOARD_SIZE * Board.BOARD_SIZE];
+    static RuneType[]	s_BackupHRunes = new RuneType[Board.BOARD_SIZE * Board.BOARD_SIZE];
+    static RuneType[]	s_BackupVRunes = new RuneType[Board.BOARD_SIZE * Board.BOARD_SIZE];
 
     ///<summary>Generates a random puzzle</summary>
     public static PuzzleInfo	Generate(bool[] boardShape, int minTokens, int maxTokens, int minSolutions, int maxSolutions, int maxColors, int dragProbability)
@@ -206,8 +206,8 @@ public static class PuzzleGenerator
             }
         }
 				
-        PuzzleAnalyser.CopyState(m_BackupHRune, puzzleInfo.HRunes);
-        PuzzleAnalyser.CopyState(m_BackupVRune, puzzleInfo.VRunes);
+        PuzzleAnalyser.CopyState(s_BackupHRunes, puzzleInfo.HRunes);
+        PuzzleAnalyser.CopyState(s_BackupVRunes, puzzleInfo.VRunes);
 				
         while (sourceIndices.Count > 0)
         {
@@ -227,8 +227,8 @@ public static class PuzzleGenerator
 
             sourceIndices.RemoveAt(choiceIndex);
             destIndices.RemoveAt(choiceIndex);
-            PuzzleAnalyser.CopyState(puzzleInfo.HRunes, m_BackupHRune);
-            PuzzleAnalyser.CopyState(puzzleInfo.VRunes, m_BackupVRune);
+            PuzzleAnalyser.CopyState(puzzleInfo.HRunes, s_BackupHRunes);
+            PuzzleAnalyser.CopyState(puzzleInfo.VRunes, s_BackupVRunes);
         }
         return (false);
     }
