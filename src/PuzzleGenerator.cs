@@ -195,11 +195,11 @@ public static class PuzzleGenerator
                 { continue; }
                 int		destX = GetX(destIndex);
                 int		destY = GetY(destIndex);
-                bool	horClear = (puzzleInfo.HRunes[destIndex] == RuneType.None && !IsCleared(puzzleInfo.HRunes, destY, 0));
-                bool	verClear = (puzzleInfo.VRunes[destIndex] == RuneType.None && !IsCleared(puzzleInfo.VRunes, destX, 1));
+                bool	horBlocked = (puzzleInfo.HRunes[destIndex] == RuneType.None && !IsCleared(puzzleInfo.HRunes, destY, 0));
+                bool	verBlocked = (puzzleInfo.VRunes[destIndex] == RuneType.None && !IsCleared(puzzleInfo.VRunes, destX, 1));
                 // The destination is skipped only when both its axes are free but blocked by
                 // partly filled lines.
-                if (horClear && verClear)
+                if (horBlocked && verBlocked)
                 { continue; }
                 sourceIndices.Add(sourceIndex);
                 destIndices.Add(destIndex);
