@@ -361,20 +361,20 @@ public static class PuzzleGenerator
     {
         RuneType			current = RuneType.Color1;
         // Indexed by the old colour value, so the colours must stay below 5.
-        RuneType[]			removePermutation = new RuneType[5];
+        RuneType[]			permutation = new RuneType[5];
         // Horizontal runes are numbered before vertical ones on each tile, and the board before
         // the tokens, so the numbering is deterministic.
         for (int tileIndex = 0; tileIndex < puzzleInfo.BoardShape.Length; ++tileIndex)
         {
-            HandlePermutation(removePermutation, ref puzzleInfo.HRunes[tileIndex], ref current);
-            HandlePermutation(removePermutation, ref puzzleInfo.VRunes[tileIndex], ref current);
+            HandlePermutation(permutation, ref puzzleInfo.HRunes[tileIndex], ref current);
+            HandlePermutation(permutation, ref puzzleInfo.VRunes[tileIndex], ref current);
         }
         for (int i = 0; i < puzzleInfo.Tokens.Count; ++i)
         {
             RuneType		hrune = puzzleInfo.Tokens[i].HorizontalRuneType;
             RuneType		vrune = puzzleInfo.Tokens[i].VerticalRuneType;
-            HandlePermutation(removePermutation, ref hrune, ref current);
-            HandlePermutation(removePermutation, ref vrune, ref current);
+            HandlePermutation(permutation, ref hrune, ref current);
+            HandlePermutation(permutation, ref vrune, ref current);
             puzzleInfo.Tokens[i] = new PuzzleInfo.TokenInfo(hrune, vrune);
         }
     }
