@@ -36,8 +36,8 @@ public static class PuzzleAnalyser
         if (tokenIndex >= tokens.Count)
         { return; }
 
-        RuneType[]		childhRunes = new RuneType[Board.BOARD_SIZE * Board.BOARD_SIZE];
-        RuneType[]		childvRunes = new RuneType[Board.BOARD_SIZE * Board.BOARD_SIZE];
+        RuneType[]		childHRunes = new RuneType[Board.BOARD_SIZE * Board.BOARD_SIZE];
+        RuneType[]		childVRunes = new RuneType[Board.BOARD_SIZE * Board.BOARD_SIZE];
 
         //drop each token in each position and analyse the effect
         int				dropsPerTile = (tokens[tokenIndex].HorizontalRuneType == tokens[tokenIndex].VerticalRuneType ? 1 : 2);
@@ -50,12 +50,12 @@ public static class PuzzleAnalyser
             bool rotate = false;
             for (int i = 0; i < dropsPerTile; ++i)
             {
-                CopyState(childhRunes, hRunes);
-                CopyState(childvRunes, vRunes);
+                CopyState(childHRunes, hRunes);
+                CopyState(childVRunes, vRunes);
                 currentSolution.Moves.Add(new PuzzleSolution.Move(rotate, tileIndex));
-                Drop(tokens[tokenIndex], rotate, childhRunes, childvRunes, tileIndex);
-                ClearLines(board, childhRunes, childvRunes);
-                GetSolutions(tokens, tokenIndex + 1, board, childhRunes, childvRunes, currentSolution, solutions);
+                Drop(tokens[tokenIndex], rotate, childHRunes, childVRunes, tileIndex);
+                ClearLines(board, childHRunes, childVRunes);
+                GetSolutions(tokens, tokenIndex + 1, board, childHRunes, childVRunes, currentSolution, solutions);
                 // Undoes the move just added so siblings reuse the same move list.
                 currentSolution.Moves.RemoveAt(currentSolution.Moves.Count - 1);
                 rotate = !rotate;
@@ -77,12 +77,12 @@ public static class PuzzleAnalyser
                 bool rotate = false;
                 for (int i = 0; i < dropsPerTile; ++i)
                 {
-                    CopyState(childhRunes, hRunes);
-                    CopyState(childvRunes, vRunes);
+                    CopyState(childHRunes, hRunes);
+                    CopyState(childVRunes, vRunes);
                     currentSolution.Moves.Add(new PuzzleSolution.Move(rotate, destIndex, sourceIndex));
-                    Drag(tokens[tokenIndex], rotate, childhRunes, childvRunes, destIndex, sourceIndex);
-                    ClearLines(board, childhRunes, childvRunes);
-                    GetSolutions(tokens, tokenIndex + 1, board, childhRunes, childvRunes, currentSolution, solutions);
+                    Drag(tokens[tokenIndex], rotate, childHRunes, childVRunes, destIndex, sourceIndex);
+                    ClearLines(board, childHRunes, childVRunes);
+                    GetSolutions(tokens, tokenIndex + 1, board, childHRunes, childVRunes, currentSolution, solutions);
                     currentSolution.Moves.RemoveAt(currentSolution.Moves.Count - 1);
                     rotate = !rotate;
                 }
