@@ -467,7 +467,7 @@ public class PuzzleManager
             Token token = m_TokenManager.GetActiveToken();
             // A symmetrical token looks the same after turning. After a rotation with one, the
             // move hint is left as it was and not shown again.
-            bool isASymmetrical = token.GetFlipRuneType(0) != token.GetFlipRuneType(1);
+            bool isAsymmetrical = token.GetFlipRuneType(0) != token.GetFlipRuneType(1);
 
             // An invalid move means the moves so far match no solution, so the player is pointed
             // to undo.
@@ -479,7 +479,7 @@ public class PuzzleManager
             {
                 board.ShowRotateHint();
             }
-            else if (isASymmetrical || !hasRotated)
+            else if (isAsymmetrical || !hasRotated)
             {
                 board.ShowMoveHint(GetHintSourceTile(board, move), GetHintDestinationTile(board, move));
             }
@@ -556,8 +556,8 @@ public class PuzzleManager
             {
                 // A symmetrical token's rotation does not count, so Equals is told to ignore it
                 // for such tokens.
-                bool isTokenASymmetrical = m_PuzzleInfo.Tokens[j].HorizontalRuneType != m_PuzzleInfo.Tokens[j].VerticalRuneType;
-                if (!solution.Moves[j].Equals(m_MovesDone[j], isTokenASymmetrical))
+                bool isTokenAsymmetrical = m_PuzzleInfo.Tokens[j].HorizontalRuneType != m_PuzzleInfo.Tokens[j].VerticalRuneType;
+                if (!solution.Moves[j].Equals(m_MovesDone[j], isTokenAsymmetrical))
                 {
                     alreadyFound = false;
                 }
