@@ -11,7 +11,7 @@ public class LongShadow : MonoBehaviour, IMaterialModifier, ISkinnedElement {
     /// Shared by every instance; this is only correct because LateUpdate fills and reads it without
     /// yielding to another shadow in between.
     /// </summary>
-    private static Vector2[] m_Corners = new Vector2[4];
+    private static Vector2[] s_Corners = new Vector2[4];
 
     private const int SHADOW_TEXTURE_RESOLUTION = 64;
 
@@ -202,10 +202,10 @@ public class LongShadow : MonoBehaviour, IMaterialModifier, ISkinnedElement {
         float bottomLeftOffset = GetBottomLeftOffset(parentSize.x);
         float topRightOffset = GetTopRightOffset(parentSize.x);
 
-        m_Corners[0] = GetCornerPosition(parentSize, new Vector2(+1, +1), bottomLeftOffset);
-        m_Corners[1] = GetCornerPosition(parentSize, new Vector2(-1, +1), 0);
-        m_Corners[2] = GetCornerPosition(parentSize, new Vector2(+1, -1), 0);
-        m_Corners[3] = GetCornerPosition(parentSize, new Vector2(-1, -1), topRightOffset);
+        s_Corners[0] = GetCornerPosition(parentSize, new Vector2(+1, +1), bottomLeftOffset);
+        s_Corners[1] = GetCornerPosition(parentSize, new Vector2(-1, +1), 0);
+        s_Corners[2] = GetCornerPosition(parentSize, new Vector2(+1, -1), 0);
+        s_Corners[3] = GetCornerPosition(parentSize, new Vector2(-1, -1), topRightOffset);
 
         // Small rects fade their shadow. A rect whose shorter side is 2 gives c = 0.5 before Alpha
         // is applied, and any side of 4 or more gives full strength.
@@ -220,18 +220,18 @@ public class LongShadow : MonoBehaviour, IMaterialModifier, ISkinnedElement {
             bottomLeftOffset = Mathf.Max(bottomLeftOffset, contractDistance);
         }
 
-        Vector2 bottomLeftCorner = m_Corners[0];
-        Vector2 topRightCorner = m_Corners[0];
+        Vector2 bottomLeftCorner = s_Corners[0];
+        Vector2 topRightCorner = s_Corners[0];
 
         // The bottom-left and top-right corners are the ones with the smallest and largest x + y,
         // that is, the extreme corners along the 45 degree shadow direction.
-        for (int i = 1; i < m_Corners.Length; ++i) {
-            if (m_Corners[i].x + m_Corners[i].y < bottomLeftCorner.x + bottomLeftCorner.y) {
-                bottomLeftCorner = m_Corners[i];
+        for (int i = 1; i < s_Corners.Length; ++i) {
+            if (s_Corners[i].x + s_Corners[i].y < bottomLeftCorner.x + bottomLeftCorner.y) {
+                bottomLeftCorner = s_Corners[i];
             }
 
-            if (m_Corners[i].x + m_Corners[i].y > topRightCorner.x + topRightCorner.y) {
-                topRightCorner = m_Corners[i];
+            if (s_Corners[i].x + s_Corners[i].y > topRightCorner.x + topRightCorner.y) {
+                topRightCorner = s_Corners[i];
             }
         }
 
