@@ -214,8 +214,8 @@ public class LongShadow : MonoBehaviour, IMaterialModifier, ISkinnedElement {
         // Faded infinite shadows are pulled in from both ends by the faded fraction of the
         // diagonal. For a 3 by 4 rect with c = 0.5, that is 0.5 * 5 = 2.5.
         if (c < 1f && Infinite) {
-            float sqrDigonalLength = parentSize.x * parentSize.x + parentSize.y * parentSize.y;
-            float contractDistance = sqrDigonalLength > 0f ? (1f - c) * Mathf.Sqrt(sqrDigonalLength) : 0f;
+            float sqrDiagonalLength = parentSize.x * parentSize.x + parentSize.y * parentSize.y;
+            float contractDistance = sqrDiagonalLength > 0f ? (1f - c) * Mathf.Sqrt(sqrDiagonalLength) : 0f;
             topRightOffset = Mathf.Max(topRightOffset, contractDistance);
             bottomLeftOffset = Mathf.Max(bottomLeftOffset, contractDistance);
         }
