@@ -454,10 +454,10 @@ public class LongShadow : MonoBehaviour, IMaterialModifier, ISkinnedElement {
     }
 
     Vector2 GetCornerPosition(Vector2 size, Vector2 cornerNormalizedPosition, float roundOffset) {
-        Vector2 xAxes = ParentTransform.TransformDirection(new Vector2(1f, 0f));
-        Vector2 yAxes = ParentTransform.TransformDirection(new Vector2(0f, 1f));
+        Vector2 xAxis = ParentTransform.TransformDirection(new Vector2(1f, 0f));
+        Vector2 yAxis = ParentTransform.TransformDirection(new Vector2(0f, 1f));
         Vector2 sizeDivBy2 = size * 0.5f;
-        Vector2 cornerPosition = xAxes * sizeDivBy2.x * cornerNormalizedPosition.x + yAxes * sizeDivBy2.y * cornerNormalizedPosition.y;
+        Vector2 cornerPosition = xAxis * sizeDivBy2.x * cornerNormalizedPosition.x + yAxis * sizeDivBy2.y * cornerNormalizedPosition.y;
         return cornerPosition;
     }
 
