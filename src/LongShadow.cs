@@ -398,8 +398,7 @@ public class LongShadow : MonoBehaviour, IMaterialModifier, ISkinnedElement {
     ) {
         // Above p2.y the upper edge line applies, and below it the lower one.
         float x = LineLineIntersection(y > p2.y ? p2p3 : p1p2, y);
-        float result = RoundedCorner(x, p2.x, roundedness, invRoundedness);
-        return result;
+        return RoundedCorner(x, p2.x, roundedness, invRoundedness);
     }
 
     void UpdateShaderParameters() {
@@ -457,8 +456,7 @@ public class LongShadow : MonoBehaviour, IMaterialModifier, ISkinnedElement {
         Vector2 xAxis = ParentTransform.TransformDirection(new Vector2(1f, 0f));
         Vector2 yAxis = ParentTransform.TransformDirection(new Vector2(0f, 1f));
         Vector2 sizeDivBy2 = size * 0.5f;
-        Vector2 cornerPosition = xAxis * sizeDivBy2.x * cornerNormalizedPosition.x + yAxis * sizeDivBy2.y * cornerNormalizedPosition.y;
-        return cornerPosition;
+        return xAxis * sizeDivBy2.x * cornerNormalizedPosition.x + yAxis * sizeDivBy2.y * cornerNormalizedPosition.y;
     }
 
     Vector2 GetSize() {
