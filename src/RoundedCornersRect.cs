@@ -61,12 +61,12 @@ public class RoundedCornersRect : Graphic, ISkinnedElement
 		}
 	}
 
-	public void SetSkinColor(SkinColor color)
+	public void SetSkinColor(SkinColor skinColor)
 	{
 		// An unchanged colour is ignored; a new one applies at once if a skin is active.
-		if (color != SkinColor)
+		if (skinColor != SkinColor)
 		{
-			SkinColor = color;
+			SkinColor = skinColor;
 
 			Skin skin = SkinManager.Instance.GetActiveSkin();
 			if (skin != null)
