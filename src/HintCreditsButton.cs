@@ -8,7 +8,7 @@ public class HintCreditsButton : HintBaseButton
 	public void OnEnable()
 	{
 		// A hint costs 20 credits.
-		SetButtonEnabled(GameInfo.Instance.GetNumCredits() >= 20);
+		SetButtonEnabled(GameInfo.Instance.GetNumCredits() >= EndGamePanel.HINT_COST);
 	}
 
 	public override void OnClick()
@@ -17,9 +17,9 @@ public class HintCreditsButton : HintBaseButton
 		SoundManager.Instance.OnPayCredits();
 
 		// Rechecked because the balance may have changed since OnEnable.
-		if (GameInfo.Instance.GetNumCredits() >= 20)
+		if (GameInfo.Instance.GetNumCredits() >= EndGamePanel.HINT_COST)
 		{
-			GameInfo.Instance.GiveCredits(-20);
+			GameInfo.Instance.GiveCredits(-EndGamePanel.HINT_COST);
 
 			HintButton.OnUseHint();
 		}
