@@ -24,20 +24,20 @@ public class StartupSequencePanel : MonoBehaviour
         // intro; every other skin uses rune colours 1 and 2.
         switch (GameInfo.Instance.GetActiveSkinIndex())
         {
-            case 2:
-            case 7:
-            case 8:
-            case 14:
-            case 17:
+            case (int)BuildSkinIndex.BloodyMary:
+            case (int)BuildSkinIndex.Margarita:
+            case (int)BuildSkinIndex.SingaporeSling:
+            case (int)BuildSkinIndex.Hurricane:
+            case (int)BuildSkinIndex.ApricotBrandySour:
                 skinColor2 = SkinColor.RuneColor4;
                 break;
-            case 5:
-            case 11:
-            case 13:
-            case 15:
+            case (int)BuildSkinIndex.Screwdriver:
+            case (int)BuildSkinIndex.PinkLady:
+            case (int)BuildSkinIndex.BlueberryFizz:
+            case (int)BuildSkinIndex.PinaColada:
                 skinColor2 = SkinColor.RuneColor3;
                 break;
-            case 6:
+            case (int)BuildSkinIndex.BlueLagoon:
                 skinColor1 = SkinColor.RuneColor4;
                 skinColor2 = SkinColor.RuneColor1;
                 break;
