@@ -90,8 +90,7 @@ public class MenuPanel : MonoBehaviour, IMenuButtonHandler {
         NextLevelButton.SetInteractable(GameInfo.Instance.GetCurrentPuzzleIndex() < GameInfo.Instance.GetLastUnlockedPuzzleIndex());
         PreviousLevelButton.SetInteractable(GameInfo.Instance.GetCurrentPuzzleIndex() > 0);
         GamePanel gamePanel = CanvasManager.Instance.GamePanel;
-        PuzzleManager puzzleManager = gamePanel.GetPuzzleManager();
-        puzzleManager.SetupPuzzle(gamePanel.Board, false);
+        gamePanel.GetPuzzleManager().SetupPuzzle(gamePanel.Board, false);
         gamePanel.PlayPuzzleNumberAnimation(GameInfo.Instance.GetCurrentPuzzleIndex(), false);
 
         gamePanel.SetAllUIVisible(true, false);
@@ -119,11 +118,9 @@ public class MenuPanel : MonoBehaviour, IMenuButtonHandler {
         // the left.
         float pos = Mathf.Clamp(slidingPanelX + screenWidth, -screenWidth, 0f);
 
-        RectTransform bubbles = CanvasManager.Instance.BubblesTransform;
-        bubbles.anchoredPosition = new Vector2(pos, 0);
+        CanvasManager.Instance.BubblesTransform.anchoredPosition = new Vector2(pos, 0);
         if (HorizontalSlidePanel.GetNumActiveChildren() == 3) {
-            RectTransform darkener = Darkener.rectTransform;
-            darkener.anchoredPosition = new Vector2(pos, 0f);
+            Darkener.rectTransform.anchoredPosition = new Vector2(pos, 0f);
         }
     }
 }
