@@ -107,7 +107,7 @@ public class MenuPanel : MonoBehaviour, IMenuButtonHandler {
 
     public void LateUpdate() {
         float screenWidth = CanvasManager.Instance.GetScreenWidth();
-        float slidingPanelX = ((RectTransform)HorizontalSlidePanel.SlidingPanel.transform).anchoredPosition.x;
+        float slidingPanelX = HorizontalSlidePanel.SlidingPanel.anchoredPosition.x;
 
         RectTransform board = (RectTransform)CanvasManager.Instance.GamePanel.transform;
         // The board follows the sliding panel, offset by one screen width, so sliding the menu
