@@ -109,10 +109,10 @@ public class MenuPanel : MonoBehaviour, IMenuButtonHandler {
         float screenWidth = CanvasManager.Instance.GetScreenWidth();
         float slidingPanelX = HorizontalSlidePanel.SlidingPanel.anchoredPosition.x;
 
-        RectTransform board = (RectTransform)CanvasManager.Instance.GamePanel.transform;
+        RectTransform gamePanel = (RectTransform)CanvasManager.Instance.GamePanel.transform;
         // The board follows the sliding panel, offset by one screen width, so sliding the menu
         // pushes the board aside.
-        board.anchoredPosition = new Vector2(slidingPanelX + screenWidth, 0f);
+        gamePanel.anchoredPosition = new Vector2(slidingPanelX + screenWidth, 0f);
 
         // The bubbles and darkener follow the same offset but are clamped to at most one screen to
         // the left.
