@@ -31,10 +31,9 @@ public abstract class ShareButton : BaseButton
 
 			tempCamera = gameObject.AddComponent<Camera>();
 			tempCamera.CopyFrom(RefCamera);
-			Transform tempTransform = tempCamera.transform;
 			// One world unit per pixel: at 1080x1920 the camera sits at (540, 960) with
 			// orthographic size 960.
-			tempTransform.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, tempCamera.transform.position.z);
+			tempCamera.transform.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, tempCamera.transform.position.z);
 			tempCamera.orthographicSize = Screen.height * 0.5f;
 			tempCamera.targetTexture = rt;
 
