@@ -20,10 +20,10 @@ public class FadingScrollbar : MonoBehaviour
     private void Update()
     {
         bool scrolling           = NestedScrollRect.IsScrolling() || NestedScrollRect.velocity.sqrMagnitude > 0.01f;
-        float targetScrollHandle = scrolling ? m_BaseAlpha : 0.0f;
+        float targetAlpha        = scrolling ? m_BaseAlpha : 0.0f;
         // Lerp from the target toward the current alpha with factor 0.85 keeps most of the old
         // value each step, giving a gradual fade.
-        float newAlpha           = Mathf.Lerp(targetScrollHandle, Handle.color.a, TimeHelper.FrameIndependentMulFactor(0.85f));
+        float newAlpha           = Mathf.Lerp(targetAlpha, Handle.color.a, TimeHelper.FrameIndependentMulFactor(0.85f));
         Handle.color             = Handle.color.SetAlpha(newAlpha);
     }
 }
