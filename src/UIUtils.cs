@@ -34,8 +34,8 @@ public class UIUtils
     {
         // Centres the board on the origin with 100 units per tile; on a 3-wide board tile (0, 2)
         // becomes (-100, 100).
-        float halfUnlockedTilesDiff = (Board.BOARD_SIZE - 1) * 0.5f;
-        return new Vector2((tileCoordinates.x - halfUnlockedTilesDiff) * 100.0f, (tileCoordinates.y - halfUnlockedTilesDiff) * 100.0f);
+        float boardCentre = (Board.BOARD_SIZE - 1) * 0.5f;
+        return new Vector2((tileCoordinates.x - boardCentre) * 100.0f, (tileCoordinates.y - boardCentre) * 100.0f);
     }
 
     public static Vector2 TileSpace2BoardSpace(int x, int y)
