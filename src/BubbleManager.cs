@@ -230,8 +230,8 @@ public partial class BubbleManager : MonoBehaviour, ISkinnedElement
                 }
             }
 
-            float factor = Mathf.Sin((m_BubbleTime - bubble.CreationTime) * bubble.SinSpeed) * bubble.SinAmplitude;
-            pos.x = bubble.X + factor;
+            float sway = Mathf.Sin((m_BubbleTime - bubble.CreationTime) * bubble.SinSpeed) * bubble.SinAmplitude;
+            pos.x = bubble.X + sway;
             bubble.RectTransform.anchoredPosition = pos;
 
 #warning: this assumes that the shadow is never transformed by anything other than the bubble - e.g. bubbles have to be children of the parentTransform.
