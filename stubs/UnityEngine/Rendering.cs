@@ -423,7 +423,7 @@ namespace UnityEngine
                 for (int x = 0; x < w; x++)
                 {
                     Color c = pixels[y * w + x];
-                    raw[o++] = B(c.r); raw[o++] = B(c.g); raw[o++] = B(c.b); raw[o++] = B(c.a);
+                    raw[o++] = ToByte(c.r); raw[o++] = ToByte(c.g); raw[o++] = ToByte(c.b); raw[o++] = ToByte(c.a);
                 }
             }
             byte[] idat;
@@ -436,7 +436,7 @@ namespace UnityEngine
             {
                 png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
                 byte[] ihdr = new byte[13];
-                BE(ihdr, 0, (uint)w); BE(ihdr, 4, (uint)h);
+                WriteBigEndian(ihdr, 0, (uint)w); WriteBigEndian(ihdr, 4, (uint)h);
                 ihdr[8] = 8; ihdr[9] = 6; ihdr[10] = 0; ihdr[11] = 0; ihdr[12] = 0;
                 Chunk(png, "IHDR", ihdr);
                 Chunk(png, "IDAT", idat);
@@ -445,18 +445,18 @@ namespace UnityEngine
             }
         }
 
-        private static byte B(float v) { return (byte)Math.Round(Math.Clamp(v, 0f, 1f) * 255f); }
-        private static void BE(byte[] b, int at, uint v) { b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v; }
+        private static byte ToByte(float v) { return (byte)Math.Round(Math.Clamp(v, 0f, 1f) * 255f); }
+        private static void WriteBigEndian(byte[] b, int at, uint v) { b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v; }
 
         private static void Chunk(Stream s, string type, byte[] data)
         {
-            byte[] len = new byte[4]; BE(len, 0, (uint)data.Length);
+            byte[] len = new byte[4]; WriteBigEndian(len, 0, (uint)data.Length);
             s.Write(len, 0, 4);
             byte[] t = System.Text.Encoding.ASCII.GetBytes(type);
             s.Write(t, 0, 4);
             s.Write(data, 0, data.Length);
             uint crc = Crc(Crc(0xFFFFFFFFu, t), data) ^ 0xFFFFFFFFu;
-            byte[] c = new byte[4]; BE(c, 0, crc);
+            byte[] c = new byte[4]; WriteBigEndian(c, 0, crc);
             s.Write(c, 0, 4);
         }
 
