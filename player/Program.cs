@@ -16,7 +16,7 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-    private static readonly FieldInfo s_Generator = typeof(PuzzleManager).GetField("m_AsyncPuzzleGenerator", BindingFlags.NonPublic | BindingFlags.Instance);
+    private static readonly FieldInfo s_GeneratorField = typeof(PuzzleManager).GetField("m_AsyncPuzzleGenerator", BindingFlags.NonPublic | BindingFlags.Instance);
 
     public static int Main(string[] args)
     {
@@ -122,7 +122,7 @@ public static class Program
     private static void WaitForPuzzle()
     {
         PuzzleManager manager = CanvasManager.Instance.GamePanel.GetPuzzleManager();
-        while (manager != null && manager.GetPuzzleInfo() == null && s_Generator.GetValue(manager) != null)
+        while (manager != null && manager.GetPuzzleInfo() == null && s_GeneratorField.GetValue(manager) != null)
         {
             Thread.Sleep(1);
         }
