@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules the play jobs rest on: which lines clear, incomplete lines, the effect queue and the token queue.
+/// The rules play rests on: which lines clear, incomplete lines, the effect queue and the token queue.
 /// </summary>
 public class BoardRulesTests : GameTest
 {

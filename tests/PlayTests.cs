@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 2-6: drop, turn, move and merge, refused drop, clear lines, played through the host's input.
+/// Drop, turn, move and merge, refused drop, clear lines, played through the host's input.
 /// </summary>
 public class PlayTests : GameTest
 {

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 7 (undo, stuck), 8 (finish a puzzle), 10 (hints) and 11 (tutorials), through the host's input.
+/// Undo (and being stuck), finishing a puzzle, hints and tutorials, through the host's input.
 /// </summary>
 public class PuzzleFlowTests : GameTest
 {

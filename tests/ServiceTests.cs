@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 18 to 24: missions, Google Play, share, rate, ads and remove-ads, the credits panel and
+/// Missions, Google Play, share, rate, ads and remove-ads, the credits panel and
 /// the progress kept across a restart, played through MainScene and the host's input.
 /// </summary>
 public class ServiceTests : GameTest

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules under jobs 7 and 10: what UndoState gives back, and how PuzzleManager picks its hint.
+/// The rules under undo and hints: what UndoState gives back, and how PuzzleManager picks its hint.
 /// </summary>
 public class UndoHintRulesTests : GameTest
 {
