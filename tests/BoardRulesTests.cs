@@ -39,7 +39,7 @@ public class BoardRulesTests : GameTest
         Assert.Equal((1, 0, B, 2), (cleared[1].m_Dimension, cleared[1].m_Line, cleared[1].m_RuneType, cleared[1].m_Length));
 
         Host.RunSeconds(2f);
-        for (int x = 0; x < 3; x++) Assert.Equal(_, TileAt(x, 0).GetRuneType(0));
+        for (int x = 0; x < Board.BOARD_SIZE; x++) Assert.Equal(_, TileAt(x, 0).GetRuneType(0));
         Assert.Equal(_, TileAt(0, 1).GetRuneType(1));
         // Mixed row, column with an empty rune, mixed column: untouched.
         Assert.Equal(new[] { A, B, A }, new[] { TileAt(0, 1).GetRuneType(0), TileAt(1, 1).GetRuneType(0), TileAt(2, 1).GetRuneType(0) });

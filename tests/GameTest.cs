@@ -82,7 +82,7 @@ public abstract class GameTest : IDisposable
     /// </summary>
     protected static int FreeTile()
     {
-        return Enumerable.Range(0, 9).First(i => TileAt(i % 3, i / 3).IsAvailable() && TileAt(i % 3, i / 3).GetRuneType(0) == RuneType.None && TileAt(i % 3, i / 3).GetRuneType(1) == RuneType.None);
+        return Enumerable.Range(0, 9).First(i => TileAt(i % Board.BOARD_SIZE, i / Board.BOARD_SIZE).IsAvailable() && TileAt(i % Board.BOARD_SIZE, i / Board.BOARD_SIZE).GetRuneType(0) == RuneType.None && TileAt(i % Board.BOARD_SIZE, i / Board.BOARD_SIZE).GetRuneType(1) == RuneType.None);
     }
 
     protected static void AssertRunes(int x, int y, RuneType h, RuneType v)
@@ -98,8 +98,8 @@ public abstract class GameTest : IDisposable
     {
         for (int i = 0; i < 9; i++)
         {
-            Assert.Equal(puzzle.BoardShape[i], TileAt(i % 3, i / 3).IsAvailable());
-            AssertRunes(i % 3, i / 3, puzzle.HRunes[i], puzzle.VRunes[i]);
+            Assert.Equal(puzzle.BoardShape[i], TileAt(i % Board.BOARD_SIZE, i / Board.BOARD_SIZE).IsAvailable());
+            AssertRunes(i % Board.BOARD_SIZE, i / Board.BOARD_SIZE, puzzle.HRunes[i], puzzle.VRunes[i]);
         }
     }
 

@@ -105,8 +105,8 @@ public class MenuTests : GameTest
         Host.RunSeconds(2f);
         int free = FreeTile();
         RuneType h = ActiveToken.GetRuneType(0), v = ActiveToken.GetRuneType(1);
-        Host.Tap(TileName(free % 3, free / 3));
-        AssertRunes(free % 3, free / 3, h, v);
+        Host.Tap(TileName(free % Board.BOARD_SIZE, free / Board.BOARD_SIZE));
+        AssertRunes(free % Board.BOARD_SIZE, free / Board.BOARD_SIZE, h, v);
     }
 
     [Fact]

@@ -85,7 +85,7 @@ public class PlayTests : GameTest
         Host.RunSeconds(2f);
 
         Assert.Contains(Host.PlayedClips, c => c.Contains("LineCleared2"));
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < Board.BOARD_SIZE; i++)
         {
             Assert.Equal(RuneType.None, TileAt(i, 0).GetRuneType(0));
             Assert.Equal(RuneType.None, TileAt(2, i).GetRuneType(1));

@@ -77,8 +77,8 @@ public class PuzzleFlowTests : GameTest
         PuzzleInfo next = Info.TrainingPuzzles[1];
         for (int i = 0; i < 9; i++)
         {
-            Assert.Equal(next.BoardShape[i], TileAt(i % 3, i / 3).IsAvailable());
-            Assert.Equal(next.VRunes[i], TileAt(i % 3, i / 3).GetRuneType(1));
+            Assert.Equal(next.BoardShape[i], TileAt(i % Board.BOARD_SIZE, i / Board.BOARD_SIZE).IsAvailable());
+            Assert.Equal(next.VRunes[i], TileAt(i % Board.BOARD_SIZE, i / Board.BOARD_SIZE).GetRuneType(1));
         }
 
         // Puzzle 1 again, chosen in the menu: nothing is earned, so no line shows, Total neither.

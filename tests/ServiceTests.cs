@@ -41,11 +41,11 @@ public class ServiceTests : GameTest
                 Host.Tap(ActiveToken.gameObject);
                 Host.RunSeconds(0.5f);
             }
-            string dest = TileName(move.DestTile % 3, move.DestTile / 3);
+            string dest = TileName(move.DestTile % Board.BOARD_SIZE, move.DestTile / Board.BOARD_SIZE);
             if (move.SourceTile < 0)
                 Host.Tap(dest);
             else
-                Host.Drag(TileName(move.SourceTile % 3, move.SourceTile / 3), dest);
+                Host.Drag(TileName(move.SourceTile % Board.BOARD_SIZE, move.SourceTile / Board.BOARD_SIZE), dest);
             Host.RunSeconds(0.8f);
         }
     }

@@ -16,7 +16,7 @@ public class UndoHintRulesTests : GameTest
         RectTransform arrow = (RectTransform)CurrentHint.transform;
         float angle = arrow.localEulerAngles.z * Mathf.Deg2Rad;
         Vector2 end = (Vector2)arrow.localPosition + new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * (arrow.sizeDelta.x / Board.transform.localScale.x);
-        Vector2 expected = UIUtils.TileSpace2BoardSpace(tile % 3, tile / 3);
+        Vector2 expected = UIUtils.TileSpace2BoardSpace(tile % Board.BOARD_SIZE, tile / Board.BOARD_SIZE);
         Assert.True((end - expected).magnitude < 1f, "arrow ends at " + end + ", tile at " + expected);
     }
 
@@ -81,7 +81,7 @@ public class UndoHintRulesTests : GameTest
         Open(6);
         Assert.Equal(MissionType.Drops, Info.GetCurrentMission().Type);
         int count = Info.GetMissionCounter();
-        Host.Tap(TileName(FreeTile() % 3, FreeTile() / 3));
+        Host.Tap(TileName(FreeTile() % Board.BOARD_SIZE, FreeTile() / Board.BOARD_SIZE));
         Host.RunSeconds(1.5f);
         Assert.Equal(count + 1, Info.GetMissionCounter());
         Undo();
@@ -132,7 +132,7 @@ public class UndoHintRulesTests : GameTest
 
         // A drop made before the hint is taken back by it.
         int free = FreeTile();
-        Host.Tap(TileName(free % 3, free / 3));
+        Host.Tap(TileName(free % Board.BOARD_SIZE, free / Board.BOARD_SIZE));
         Host.RunSeconds(1.5f);
         Assert.False(Board.IsShowingHint());
         Info.GiveCredits(20);
@@ -154,11 +154,11 @@ public class UndoHintRulesTests : GameTest
         // The hinted move played: one correct move for one hint, so no more hint.
         if (move.SourceTile >= 0)
         {
-            Host.Drag(TileName(move.SourceTile % 3, move.SourceTile / 3), TileName(move.DestTile % 3, move.DestTile / 3));
+            Host.Drag(TileName(move.SourceTile % Board.BOARD_SIZE, move.SourceTile / Board.BOARD_SIZE), TileName(move.DestTile % Board.BOARD_SIZE, move.DestTile / Board.BOARD_SIZE));
         }
         else
         {
-            Host.Drag(Host.Find("Token0"), Host.Find(TileName(move.DestTile % 3, move.DestTile / 3)));
+            Host.Drag(Host.Find("Token0"), Host.Find(TileName(move.DestTile % Board.BOARD_SIZE, move.DestTile / Board.BOARD_SIZE)));
         }
         Host.RunSeconds(2f);
         Assert.Equal(puzzle.Tokens[1].HorizontalRuneType, ActiveToken.GetRuneType(0));
