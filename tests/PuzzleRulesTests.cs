@@ -132,7 +132,7 @@ public class PuzzleRulesTests : GameTest
                 PuzzleInfo puzzle = null;
                 for (int tries = 0; puzzle == null && tries < 400; ++tries)
                 {
-                    puzzle = PuzzleGenerator.Generate(new Random(++seed), shape, 3, 3, d.MinSolutions, d.MaxSolutions, 4, d.DragProbability);
+                    puzzle = PuzzleGenerator.Generate(new Random(++seed), shape, RandomPuzzleSettings.MIN_TOKENS, RandomPuzzleSettings.MAX_TOKENS, d.MinSolutions, d.MaxSolutions, RandomPuzzleSettings.MAX_COLORS, d.DragProbability);
                 }
                 Assert.NotNull(puzzle);
                 Assert.InRange(puzzle.Solutions.Count, d.MinSolutions, d.MaxSolutions);
@@ -152,7 +152,7 @@ public class PuzzleRulesTests : GameTest
                     .Concat(puzzle.Tokens.SelectMany(t => new[] { t.HorizontalRuneType, t.VerticalRuneType })).Where(r => r != N).Distinct().ToArray();
                 Assert.Equal(Enumerable.Range(1, seen.Length).Select(i => (RuneType)i), seen);
 
-                PuzzleInfo again = PuzzleGenerator.Generate(new Random(seed), shape, 3, 3, d.MinSolutions, d.MaxSolutions, 4, d.DragProbability);
+                PuzzleInfo again = PuzzleGenerator.Generate(new Random(seed), shape, RandomPuzzleSettings.MIN_TOKENS, RandomPuzzleSettings.MAX_TOKENS, d.MinSolutions, d.MaxSolutions, RandomPuzzleSettings.MAX_COLORS, d.DragProbability);
                 Assert.True(SamePuzzle(puzzle, again));
             }
         }
