@@ -135,7 +135,7 @@ public class UndoHintRulesTests : GameTest
         Host.Tap(TileName(free % Board.BOARD_SIZE, free / Board.BOARD_SIZE));
         Host.RunSeconds(1.5f);
         Assert.False(Board.IsShowingHint());
-        Info.GiveCredits(20);
+        Info.GiveCredits(EndGamePanel.HINT_COST);
         Host.Tap("HintButton");
         Host.RunSeconds(1f);
         Host.Tap("HintCreditsButton");
@@ -170,7 +170,7 @@ public class UndoHintRulesTests : GameTest
     {
         Open(6);
         int tokens = Panel.GetPuzzleManager().GetPuzzleInfo().Tokens.Count;
-        Info.GiveCredits(20 * tokens);
+        Info.GiveCredits(EndGamePanel.HINT_COST * tokens);
         for (int i = 0; i < tokens; i++)
         {
             Host.Tap("HintButton");
