@@ -63,24 +63,24 @@ public static class PuzzleAnalyser
         }
 
         //go for each dragging possibility
-        for (int destIndex = 0; destIndex < board.Length; ++destIndex)
+        for (int sourceIndex = 0; sourceIndex < board.Length; ++sourceIndex)
         {
-            // The destination must hold at least one rune.
-            if (!board[destIndex] || (hRunes[destIndex] == RuneType.None && vRunes[destIndex] == RuneType.None))
+            // The source must hold at least one rune.
+            if (!board[sourceIndex] || (hRunes[sourceIndex] == RuneType.None && vRunes[sourceIndex] == RuneType.None))
             { continue; }
-            for (int sourceIndex = 0; sourceIndex < board.Length; ++sourceIndex)
+            for (int destIndex = 0; destIndex < board.Length; ++destIndex)
             {
                 // A rune can only move on an axis where the destination's slot on that axis is
                 // free.
-                if (destIndex == sourceIndex || !board[sourceIndex] || (hRunes[destIndex] != RuneType.None && hRunes[sourceIndex] != RuneType.None) || (vRunes[destIndex] != RuneType.None && vRunes[sourceIndex] != RuneType.None))
+                if (sourceIndex == destIndex || !board[destIndex] || (hRunes[sourceIndex] != RuneType.None && hRunes[destIndex] != RuneType.None) || (vRunes[sourceIndex] != RuneType.None && vRunes[destIndex] != RuneType.None))
                 { continue; }
                 bool rotate = false;
                 for (int i = 0; i < dropsPerTile; ++i)
                 {
                     CopyState(childHRunes, hRunes);
                     CopyState(childVRunes, vRunes);
-                    currentSolution.Moves.Add(new PuzzleSolution.Move(rotate, destIndex, sourceIndex));
-                    Drag(tokens[tokenIndex], rotate, childHRunes, childVRunes, destIndex, sourceIndex);
+                    currentSolution.Moves.Add(new PuzzleSolution.Move(rotate, sourceIndex, destIndex));
+                    Drag(tokens[tokenIndex], rotate, childHRunes, childVRunes, sourceIndex, destIndex);
                     ClearLines(board, childHRunes, childVRunes);
                     GetSolutions(tokens, tokenIndex + 1, board, childHRunes, childVRunes, currentSolution, solutions);
                     currentSolution.Moves.RemoveAt(currentSolution.Moves.Count - 1);
@@ -108,9 +108,7 @@ public static class PuzzleAnalyser
     }
 
     /// <summary>
-    /// Argument order is swapped with the call site: the solver's destIndex arrives here as
-    /// sourceTile. The occupied tile's runes move to the other tile, and the token fills the tile
-    /// they left.
+    /// The occupied tile's runes move to the other tile, and the token fills the tile they left.
     /// </summary>
     private static void Drag(PuzzleInfo.TokenInfo token, bool rotate, RuneType[] hRunes, RuneType[] vRunes, int sourceTile, int destTile)
     {
