@@ -21,7 +21,7 @@ public class EffectManager
 
     public void Update(Board board)
     {
-        bool effectFinished = false;
+        bool doneThisFrame = false;
         if (m_CurrentEffect != null)
         {
             // Time stands still while the board is paused, so the effect is frozen.
@@ -29,12 +29,12 @@ public class EffectManager
             {
                 m_Timer += Time.deltaTime;
             }
-            effectFinished = m_CurrentEffect.OnUpdate(board, m_Timer);
+            doneThisFrame = m_CurrentEffect.OnUpdate(board, m_Timer);
         }
 
         // Effects that finish on their very first update are skipped in the same frame, so a chain
         // of instant effects costs no extra frames.
-        while (!effectFinished)
+        while (!doneThisFrame)
         {
             if (m_PendingEffects.Count > 0)
             {
@@ -42,12 +42,12 @@ public class EffectManager
                 m_PendingEffects.RemoveAt(0);
                 m_CurrentEffect.OnActivate(board, this);
                 m_Timer = 0.0f;
-                effectFinished = m_CurrentEffect.OnUpdate(board, m_Timer);
+                doneThisFrame = m_CurrentEffect.OnUpdate(board, m_Timer);
             }
             else
             {
                 m_CurrentEffect = null;
-                effectFinished = true;
+                doneThisFrame = true;
             }
         }
     }
