@@ -961,7 +961,7 @@ public class Board : MonoBehaviour
             }
 
             bool canDrop = destinationTile.CanDrop(dragSource);
-            m_DragDestinationFX.GetComponent<DragFX>().SetType(canDrop ? DragFXType.LegalMove : DragFXType.IllegalMove, destinationTile);
+            m_DragDestinationFX.SetType(canDrop ? DragFXType.LegalMove : DragFXType.IllegalMove, destinationTile);
         }
     }
     
