@@ -106,7 +106,7 @@ public class UndoState
         // board.
         m_Board = board;
 
-        bool hasCleared = (m_ClearedLines != null && m_ClearedLines.Length > 0) ? true : false;
+        bool hasCleared = m_ClearedLines != null && m_ClearedLines.Length > 0;
 
         if(hasCleared)
         {
