@@ -4,7 +4,7 @@ using System.Collections.Generic;
 // Describes a board
 public class Board : MonoBehaviour
 {
-    // Dimensions of the Hex board (3x3)
+    // Dimensions of the board (3x3)
     public static readonly int BOARD_SIZE = 3;
 
     // Zoom scale and positions
