@@ -27,10 +27,10 @@ public class MainMenuPanel : MonoBehaviour, IPointerClickHandler {
     /// menu is open.
     /// </summary>
     public void Update() {
-        MissionInfo mi = GameInfo.Instance.GetCurrentMission();
+        MissionInfo missionInfo = GameInfo.Instance.GetCurrentMission();
 
-        if (mi != null) {
-            MissionText.text = mi.ToStringMenuPanel();
+        if (missionInfo != null) {
+            MissionText.text = missionInfo.ToStringMenuPanel();
         } else {
             MissionText.text = string.Empty;
         }
