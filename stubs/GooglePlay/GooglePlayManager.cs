@@ -52,7 +52,7 @@ public class GooglePlayManager
         }
     }
 
-    public void SubmitScore(string leaderboardId, long score)
+    public void SubmitScore(string leaderboardName, long score)
     {
         if (!IsConnected())
         {
@@ -61,14 +61,14 @@ public class GooglePlayManager
         }
 
         long best;
-        if (!m_Scores.TryGetValue(leaderboardId, out best) || score > best)
+        if (!m_Scores.TryGetValue(leaderboardName, out best) || score > best)
         {
-            m_Scores[leaderboardId] = score;
+            m_Scores[leaderboardName] = score;
         }
-        Console.WriteLine("Google Play: score " + score + " submitted to " + leaderboardId);
+        Console.WriteLine("Google Play: score " + score + " submitted to " + leaderboardName);
     }
 
-    public void UnlockAchievement(string achievementId)
+    public void UnlockAchievement(string achievementName)
     {
         if (!IsConnected())
         {
@@ -76,19 +76,19 @@ public class GooglePlayManager
             return;
         }
 
-        if (!m_UnlockedAchievements.Contains(achievementId))
+        if (!m_UnlockedAchievements.Contains(achievementName))
         {
-            m_UnlockedAchievements.Add(achievementId);
-            Console.WriteLine("Google Play: achievement unlocked: " + achievementId);
+            m_UnlockedAchievements.Add(achievementName);
+            Console.WriteLine("Google Play: achievement unlocked: " + achievementName);
         }
     }
 
-    public void ShowLeaderBoard(string leaderboardId)
+    public void ShowLeaderBoard(string leaderboardName)
     {
         StringBuilder text = new StringBuilder();
-        text.Append("Google Play leaderboard ").Append(leaderboardId).Append(":");
+        text.Append("Google Play leaderboard ").Append(leaderboardName).Append(":");
         long score;
-        if (m_Scores.TryGetValue(leaderboardId, out score))
+        if (m_Scores.TryGetValue(leaderboardName, out score))
         {
             text.Append("\n  1. ").Append(GooglePlayConnection.LOCAL_PLAYER_NAME).Append(": ").Append(score);
         }
