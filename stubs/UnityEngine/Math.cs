@@ -240,9 +240,8 @@ namespace UnityEngine
     {
         internal const int DefaultSeed = 12345;
         static System.Random s_Rng = new System.Random(DefaultSeed);
-        static int s_Seed = DefaultSeed;
 
-        public static void InitState(int seed) { s_Seed = seed; s_Rng = new System.Random(seed); }
+        public static void InitState(int seed) { s_Rng = new System.Random(seed); }
         public static float Range(float min, float max) => min + (max - min) * (float)s_Rng.NextDouble();
     }
 

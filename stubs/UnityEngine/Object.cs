@@ -148,7 +148,6 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject m_GameObject;
-        internal long m_Serial;
         internal bool m_Awoken, m_EnabledCalled, m_Started;
 
         public GameObject gameObject => m_GameObject;
@@ -193,13 +192,11 @@ namespace UnityEngine
         internal static readonly List<Transform> s_Roots = new List<Transform>();
         internal static readonly List<Component> s_Components = new List<Component>();
         internal static readonly List<(Object obj, float time)> s_PendingDestroy = new List<(Object, float)>();
-        static long s_Serial;
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
 
         internal static void Attach(GameObject go, Component c)
         {
             c.m_GameObject = go;
-            c.m_Serial = ++s_Serial;
             go.m_Components.Add(c);
             s_Components.Add(c);
         }
@@ -357,7 +354,6 @@ namespace UnityEngine
             var old = go.transform;
             var rt = new RectTransform();
             rt.m_GameObject = go;
-            rt.m_Serial = old.m_Serial;
             go.m_Components[0] = rt;
             int i = s_Components.IndexOf(old);
             if (i >= 0) s_Components[i] = rt; else s_Components.Add(rt);

@@ -43,7 +43,6 @@ namespace UnityEngine.UI
 
         internal float fadeAlpha = 1f;          // CrossFadeAlpha (the canvas renderer's alpha)
         internal bool materialDirty = true;
-        internal bool verticesDirty = true;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; SetVerticesDirty(); } }
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
@@ -80,7 +79,7 @@ namespace UnityEngine.UI
         public virtual Texture mainTexture { get { return s_WhiteTexture; } }
 
         public virtual void SetAllDirty() { SetVerticesDirty(); SetMaterialDirty(); }
-        public virtual void SetVerticesDirty() { verticesDirty = true; }
+        public virtual void SetVerticesDirty() { }
         public virtual void SetMaterialDirty() { materialDirty = true; }
 
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { fadeAlpha = Mathf.Clamp01(alpha); }
@@ -103,10 +102,9 @@ namespace UnityEngine.UI
         /// <summary>Builds the mesh as the canvas would before drawing, and the material if it is dirty.</summary>
         internal void Rebuild(VertexHelper vh)
         {
-            if (materialDirty) { materialDirty = false; Material unused = materialForRendering; }
+            if (materialDirty) { materialDirty = false; _ = materialForRendering; }
             vh.Clear();
             OnPopulateMesh(vh);
-            verticesDirty = false;
         }
 
         /// <summary>Whether the CanvasGroups and ICanvasRaycastFilters on this object and above let the point through.</summary>
