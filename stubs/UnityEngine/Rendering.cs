@@ -224,7 +224,7 @@ namespace UnityEngine
     /// </summary>
     internal static class UIRender
     {
-        internal static RectTransform Rect(Component c)
+        internal static RectTransform RectTransformOf(Component c)
         {
             if (c == null || c.gameObject == null) return null;
             RectTransform rt = c.transform as RectTransform;

@@ -47,7 +47,7 @@ namespace UnityEngine.UI
         public virtual Color color { get { return m_Color; } set { m_Color = value; SetVerticesDirty(); } }
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         /// <summary>UI objects have a RectTransform (added on first use when the object was made with a plain Transform).</summary>
-        public RectTransform rectTransform { get { return UIRender.Rect(this); } }
+        public RectTransform rectTransform { get { return UIRender.RectTransformOf(this); } }
 
         public static Material defaultGraphicMaterial
         {
@@ -163,7 +163,7 @@ namespace UnityEngine.UI
     public class RectMask2D : UIBehaviour, ICanvasRaycastFilter
     {
         /// <summary>UI objects have a RectTransform (added on first use when the object was made with a plain Transform).</summary>
-        public RectTransform rectTransform { get { return UIRender.Rect(this); } }
+        public RectTransform rectTransform { get { return UIRender.RectTransformOf(this); } }
 
         public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
         {
