@@ -518,7 +518,7 @@ public class PuzzleManager
 
     private Tile GetHintSourceTile(Board board, PuzzleSolution.Move move)
     {
-        // Tile indices are row-major. For example, with BOARD_SIZE 6, index 14 is x 2, y 2.
+        // Tile indices are row-major. For example, with BOARD_SIZE 3, index 5 is x 2, y 1.
         int x = move.SourceTile % Board.BOARD_SIZE;
         int y = move.SourceTile / Board.BOARD_SIZE;
         return board.GetTileAt(x, y);
