@@ -10,6 +10,5 @@ public class UIRaycaster : Graphic
 	protected override void OnPopulateMesh(VertexHelper toFill)
 	{
 		toFill.Clear();
-		return;
 	}
 }
