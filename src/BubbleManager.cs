@@ -51,7 +51,7 @@ public partial class BubbleManager : MonoBehaviour, ISkinnedElement
     /// From a given list of categories, spawn out bubbles and add them to the list provided.
     /// If a pool is provided the bubbles will be taken from the pool instead of being
     /// instantiated. The "percentage" count determines how many bubbles to spawn, this is
-    /// so the bubbles can be spawned over. time.
+    /// so the bubbles can be spawned over time.
     /// </summary>
     public void SpawnBubbles(
         BubbleCategory[] spawnSpecs, List<Bubble> bubbles, List<Bubble> pool, RectTransform parentTransform,
@@ -212,7 +212,7 @@ public partial class BubbleManager : MonoBehaviour, ISkinnedElement
             // height past the canvas height.
             if (pos.y > CanvasTransform.sizeDelta.y + bubble.RectTransform.sizeDelta.y)
             {
-                // Bubble sank beneath the water completely, either despawn it or reset it
+                // Bubble rose out of view completely, either despawn it or reset it
                 // at the bottom.
                 if (parentTransform != null)
                 {
