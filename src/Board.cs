@@ -1124,7 +1124,7 @@ public class ClearLineEffect : Effect
         // This is a running mean. After n tiles the new position is the new tile weighted 1/(n+1)
         // and the old mean n/(n+1). For tiles at x = 0, 1 and 2 this gives 0, then 0.5, then 1,
         // the line's centre.
-        float runesFactor = (float) m_NumRunes / (float) (m_NumRunes + 1);
+        float runesFactor = (float) m_NumRunes / (m_NumRunes + 1);
         m_TileSpaceFXPosition = Vector2.Lerp(new Vector2(tile.GetX(), tile.GetY()), m_TileSpaceFXPosition, runesFactor);
 
         m_NumRunes++;
